@@ -1,0 +1,67 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+
+namespace RENDANOR.EventMessaging.GenericSubscriber
+{
+    /// <summary>
+    /// Sends every call through a SlowFileIoProxy that wraps a TdmsFileWriterAdapter. An optional
+    /// converter can reshape a message before it is written.
+    /// </summary>
+    [ExcludeFromCodeCoverage]
+    public class TdmsFileTypeStrategy : IFileTypeStrategy
+    {
+        private volatile SlowFileIoProxy tdmsFileHandler;
+        private readonly ITdmsConverter converter;
+
+        public TdmsFileTypeStrategy(ISubscription SubscriptionDetails, TdmsFileDescription tdmsFileDescription)
+        {
+            CheckAndAddSubsription(SubscriptionDetails, tdmsFileDescription);
+        }
+
+        public TdmsFileTypeStrategy(ISubscription SubscriptionDetails, TdmsFileDescription tdmsFileDescription, ITdmsConverter converter)
+        {
+            CheckAndAddSubsription(SubscriptionDetails, tdmsFileDescription);
+            this.converter = converter;
+        }
+
+        /// <summary>
+        /// Only an AnalogChannelSubscription is accepted. Any other subscription, or null, throws
+        /// ArgumentException.
+        /// </summary>
+        private void CheckAndAddSubsription(ISubscription SubscriptionDetails, TdmsFileDescription tdmsFileDescription)
+        {
+            if (SubscriptionDetails is AnalogChannelSubscription)
+            {
+                tdmsFileHandler = new SlowFileIoProxy(new TdmsFileWriterAdapter(SubscriptionDetails as AnalogChannelSubscription, tdmsFileDescription));
+            }
+            else
+            {
+                throw new ArgumentException(nameof(SubscriptionDetails));
+            }
+        }
+
+        public void CloseFile()
+        {
+            tdmsFileHandler.CloseFile();
+        }
+
+        public void NewFile()
+        {
+            tdmsFileHandler.NewFile();
+        }
+
+        public void WriteToFile(EventAggregatorMessage Message)
+        {
+            // When a converter is present, its result is what gets written. The adapter ignores a
+            // null result.
+            if (converter != null)
+            {
+                tdmsFileHandler.WriteToFile(converter.Convert(Message));
+            }
+            else
+            {
+                tdmsFileHandler.WriteToFile(Message);
+            }
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using RENDANOR.EventMessaging.GenericSubscriber;
+using System;
+using System.IO;
+
+namespace RENDANOR.EventMessaging.GenericSubscriber
+{
+    public static class FileName
+    {
+        /// <summary>
+        /// Returns the path unchanged if it is free, otherwise the first free "name(n).ext" with n
+        /// counting up from 1.
+        /// </summary>
+        public static string GetIndexedPathIfNeccessary(string filePath)
+        {
+            if (File.Exists(filePath))
+            {
+                string dir = Path.GetDirectoryName(filePath);
+                string newPath = "";
+                bool flag = true;
+                int idx = 1;
+                while (flag)
+                {
+                    newPath = dir + "\\" + Path.GetFileNameWithoutExtension(filePath) + "(" + idx.ToString() + ")" + Path.GetExtension(filePath);
+                    flag = File.Exists(newPath);
+                    idx++;
+                }
+                filePath = newPath;
+            }
+            return filePath;
+        }
+
+        public static void CreateDirecotryIfNeccessary(string filePath)
+        {
+            // The test is on the file path itself; creating the parent directory when it already
+            // exists does nothing.
+            if (!Directory.Exists(filePath))
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(filePath));
+            }
+        }
+
+        /// <summary>
+        /// Replaces "&lt;time&gt;" with HHmmssfff and "&lt;date&gt;" with yyyyMMdd. 14:25:30.123 on
+        /// 31 Jan 2024 gives "142530123" and "20240131".
+        /// </summary>
+        public static string HandleFilePathTags(string filePath)
+        {
+            filePath = filePath.Replace("<time>", DateTime.Now.ToString("HHmmssfff"));
+            filePath = filePath.Replace("<date>", DateTime.Now.ToString("yyyyMMdd"));
+            return filePath;
+        }
+
+    }
+}

@@ -1,0 +1,44 @@
+using RENDANOR.EventMessaging;
+
+namespace RENDANOR.EventMessaging.GenericSubscriber
+{
+    /// <summary>
+    /// Connects an event aggregator subscription to a file strategy: subscribing opens a file,
+    /// unsubscribing closes it.
+    /// </summary>
+    public class FileStreamer : IGenericSubscriber
+    {
+        readonly BasicSubscriber subscriber = new BasicSubscriber();
+        public ISubscription SubscriptionDetails { get; private set; }
+        readonly IFileTypeStrategy fileStreamer;
+        readonly EventAggregator eventAggregator;
+
+        public FileStreamer(EventAggregator eventAggregator, IFileTypeStrategy fileStreamer)
+        {
+            this.eventAggregator = eventAggregator;
+            this.fileStreamer = fileStreamer;
+        }
+        public void Subscribe<T>(ISubscription SubscriptionDetails)
+        {
+            this.SubscriptionDetails = SubscriptionDetails;                        
+            subscriber.SubscribeMessages<T>(eventAggregator, ReceiveMessage, SubscriptionDetails);
+            // Opened after subscribing, so a message that arrives in between reaches WriteToFile
+            // before the file is ready.
+            fileStreamer.NewFile();
+        }
+
+        public void Unsubscribe<T>()
+        {
+            subscriber.UnsubscribeMessages<T>();
+            fileStreamer.CloseFile();
+        }
+
+        public void ReceiveMessage<T>(T Message)
+        {
+            // Non-message types turn into null under the cast and are then ignored by the writer.
+            if (Message != null)
+                fileStreamer.WriteToFile(Message as EventAggregatorMessage);
+        }
+
+    }
+}

@@ -1,0 +1,59 @@
+using System;
+using System.Text;
+
+namespace RENDANOR.EventMessaging.GenericSubscriber
+{
+    /// <summary>
+    /// Accepts only AnalogChannelSubscription and puts the writer behind SlowFileIoProxy; an
+    /// optional converter transforms each message before it is written.
+    /// </summary>
+    public class TdmsFileTypeStrategy : IFileTypeStrategy
+    {
+
+        private volatile SlowFileIoProxy tdmsFileHandler;
+        private ITdmsConverter converter;
+
+        public TdmsFileTypeStrategy(ISubscription SubscriptionDetails, TdmsFileDescription tdmsFileDescription)
+        {
+            CheckAndAddSubsription(SubscriptionDetails,tdmsFileDescription);
+        }
+
+        public TdmsFileTypeStrategy(ISubscription SubscriptionDetails, TdmsFileDescription tdmsFileDescription,ITdmsConverter converter)
+        {
+            CheckAndAddSubsription(SubscriptionDetails, tdmsFileDescription);
+            this.converter = converter;
+        }
+
+        private void CheckAndAddSubsription(ISubscription SubscriptionDetails,TdmsFileDescription tdmsFileDescription)
+        {
+            if (SubscriptionDetails is AnalogChannelSubscription)
+            {
+                tdmsFileHandler = new SlowFileIoProxy(new TdmsFileWriterAdapter(SubscriptionDetails as AnalogChannelSubscription, tdmsFileDescription));
+            }
+            else throw (new ArgumentException("SubscriptionDetails"));
+        }
+
+        public void CloseFile()
+        {
+            tdmsFileHandler.CloseFile();
+        }
+
+        public void NewFile()
+        {
+            tdmsFileHandler.NewFile();
+        }
+
+        public void WriteToFile(EventAggregatorMessage Message)
+        {
+            // Without a converter the message is passed through unchanged.
+            if (converter != null)
+            {
+                tdmsFileHandler.WriteToFile(converter.Convert(Message));
+            }
+            else
+            {
+                tdmsFileHandler.WriteToFile(Message);
+            }
+        }
+    }
+}

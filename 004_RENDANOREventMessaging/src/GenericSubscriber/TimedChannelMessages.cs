@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+
+namespace RENDANOR.EventMessaging.GenericSubscriber
+{
+    /// <summary>
+    /// A batch of timed messages handed to the writer as a single message.
+    /// </summary>
+    public class TimedChannelMessages: EventAggregatorMessage
+    {
+        public List<TimedChannelMessage> messages { get; }
+
+        public TimedChannelMessages()
+        {
+            messages = new List<TimedChannelMessage>();
+        }
+
+        public void Add(TimedChannelMessage msg)
+        {
+            messages.Add(msg);
+        }
+    }
+
+    /// <summary>
+    /// Points for one channel group; TimingChannelName receives the timestamps.
+    /// </summary>
+    public class TimedChannelMessage
+    {
+        public string ChannelGroup { get; }
+        public string TimingChannelName { get; }
+        public List<TimedChannelPoint> TimedChannelPoints { get; }
+
+        public TimedChannelMessage(string ChannelGroup, string TimingChannelName, List<TimedChannelPoint> TimedChannelPoints)
+        {
+            this.ChannelGroup = ChannelGroup;
+            this.TimingChannelName = TimingChannelName;
+            this.TimedChannelPoints = TimedChannelPoints;
+        }
+    }
+
+    /// <summary>
+    /// One timestamp and the values that belong to it, keyed by channel name within the group.
+    /// </summary>
+    public class TimedChannelPoint
+    {
+        public DateTime timeStamp { get; }
+        public List<KeyValuePair<string, double>> ChannelValuePairs { get; }
+
+        public TimedChannelPoint(DateTime timeStamp, List<KeyValuePair<string, double>> ChannelValuePairs)
+        {
+            this.timeStamp = timeStamp;
+            this.ChannelValuePairs = ChannelValuePairs;
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+using System.Xml.Serialization;
+
+namespace RENDANOR.EventMessaging.GenericSubscriber
+{
+    public class XnetFrameList 
+    {
+        List<XnetFrame> xnetFrames = new List<XnetFrame>();
+    
+        public void AddFrame(XnetFrame xnetSignal)
+        {
+            xnetFrames.Add(xnetSignal);    
+        }
+
+        public void AddFrame (List<XnetSignal> Signals, string NameShort, string Comment, int ConfigStatus, byte[] DefaultPayload, uint ID,
+                    uint PayLength, bool CanIdExtended, uint CanTimingType, double CanTxTime)
+        {
+            xnetFrames.Add(new XnetFrame(Signals, NameShort, Comment, ConfigStatus, DefaultPayload, ID, PayLength, CanIdExtended, CanTimingType, CanTxTime));
+        }
+        public List<XnetFrame> GetList()
+        {
+            // Returns the internal list itself, so the caller's changes affect this object.
+            return xnetFrames;
+        }
+    }
+}

@@ -1,0 +1,126 @@
+using RENDANOR.EventMessaging;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using RENDANOR.EventMessaging.GenericSubscriber;
+
+namespace MesSyStreaming.TestStandInterface
+{
+    /// <summary>
+    /// Turns CAN/LIN bus messages into timed TDMS channel points. Any other message is passed
+    /// through unchanged.
+    /// </summary>
+    class CanTdmsConverter : ITdmsConverter
+    {
+        private XnetFile xnetFile;
+        private MesSyCanLinSubscriptionDetails subscriptionDetails;
+        /// <summary>
+        /// Every frame group is timed against this one shared timing channel name.
+        /// </summary>
+        private readonly static string TimingChannelName = "#TimingChannel#";
+        private TdmsMapping mapping;
+        double TimestampFirstMessageReceived;
+        bool TimestampInitialized;
+        private DateTime fileCreationTime;
+
+        public CanTdmsConverter(List<XnetFrame> frames, TdmsMapping mapping, MesSyCanLinSubscriptionDetails subscriptionDetails, DateTime fileCreationTime )
+        {
+
+            // The parameter names given to the exceptions are type names, not the real parameter
+            // names.
+            this.subscriptionDetails = subscriptionDetails ?? throw new ArgumentNullException("MesSyCanLinSubscriptionDetails");
+            this.mapping = mapping ?? throw new ArgumentNullException("TdmsMapping");
+            this.fileCreationTime = fileCreationTime;
+            if (frames is null)
+            {
+                throw new ArgumentNullException("List");
+            }
+
+            xnetFile = new XnetFile();
+            xnetFile.AddContent(frames);
+        }
+
+        public EventAggregatorMessage Convert(EventAggregatorMessage message)
+        {
+            if (message is MesSyCanLinMessage)
+            {
+                List<TimedChannelPoint> channelPoints = new List<TimedChannelPoint>();
+                TimedChannelMessages messages = new TimedChannelMessages();
+
+                var GenericCanMessages = MesSyCanLinMessageSupport.GetGenericCanMessages((message as MesSyCanLinMessage), subscriptionDetails);
+                var GenericLinMessages = MesSyCanLinMessageSupport.GetGenericLinMessages((message as MesSyCanLinMessage), subscriptionDetails);
+
+                var filteredCanMessages = GenericCanMessages.Where(h =>
+                                                mapping.ContainsFrameID(h.Id) &
+                                                xnetFile.ContainsFrame(h.Id));
+                var filteredLinMessages = GenericLinMessages.Where(h =>
+                                                mapping.ContainsFrameID(h.Data[2]) &
+                                                xnetFile.ContainsFrame(h.Data[2]));
+
+                // Returns null when no frame is both mapped and present in the frame definitions,
+                // so callers must handle null.
+                if (filteredCanMessages.Count() <= 0 && filteredLinMessages.Count() <= 0)
+                { return null; }
+
+                #region ConvertCanToTdsm
+                foreach (var canMessage in filteredCanMessages)
+                {
+                    // The first CAN message ever converted sets the time zero. Later timestamps
+                    // are offsets in seconds added to fileCreationTime; for example, 12.5 s after
+                    // the first gives fileCreationTime + 12.5 s.
+                    InitializeTimestampCorrection(canMessage.TimeStamp);
+
+                    FrameDestination frameDestination = mapping.GetFrameDestination(canMessage.Id);
+                    List<KeyValuePair<string, double>> singnalValues = new List<KeyValuePair<string, double>>();
+                    foreach (var signalDestination in frameDestination.signalDestinations)
+                    {
+                        var singnalValue = xnetFile.GetSignalValue(canMessage.Id, signalDestination.SignalName, canMessage.Payload);
+                        singnalValues.Add(new KeyValuePair<string, double>(signalDestination.TdmsChannel, singnalValue));
+                    }
+                    var TimestampCorrection = GetTimestampCorrection(canMessage.TimeStamp);
+                    // channelPoints is shared across the loop, so each message added below refers
+                    // to the list with all points gathered so far.
+                    channelPoints.Add(new TimedChannelPoint(fileCreationTime + TimestampCorrection, singnalValues));
+
+                    messages.Add(new TimedChannelMessage(frameDestination.ChannelGroupName, TimingChannelName, channelPoints));
+                }
+                #endregion
+
+                #region ConvertLinToTdms
+                foreach (var linMessage in filteredLinMessages)
+                {
+                    InitializeTimestampCorrection(linMessage.TimeStamp);
+
+                    var id = linMessage.Data[2];
+                    FrameDestination frameDestination = mapping.GetFrameDestination(linMessage.Data[2]);
+                    List<KeyValuePair<string, double>> singnalValues = new List<KeyValuePair<string, double>>();
+
+                    throw new Exception("I came this far.");
+
+
+                }
+                #endregion
+                return messages;
+            }
+            else return message;
+        }
+
+        private TimeSpan GetTimestampCorrection(double TimeStamp)
+        {
+            return TimeSpan.FromSeconds(TimeStamp - TimestampFirstMessageReceived);
+        }
+
+        /// <summary>
+        /// This runs only once for each converter instance, so the base timestamp is kept for its
+        /// whole lifetime.
+        /// </summary>
+        private void InitializeTimestampCorrection(double TimeStamp)
+        {
+            if (!TimestampInitialized)
+            {
+                TimestampFirstMessageReceived = TimeStamp;
+                TimestampInitialized = true;
+            }
+        }
+    }
+}
