@@ -1,0 +1,24 @@
+using System;
+
+namespace RENDANOR.Examples
+{
+    /// <summary>
+    /// One subcommand per library part: each does its caller's part and prints what came back.
+    /// </summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            string target = args.Length > 1 ? args[1] : null;
+            switch (args.Length > 0 ? args[0] : "")
+            {
+                case "tdms":
+                    TdmsExample.Run(target ?? "example.tdms");
+                    return 0;
+                default:
+                    Console.WriteLine("usage: RENDANOR.Examples.exe tdms <file>");
+                    return 1;
+            }
+        }
+    }
+}

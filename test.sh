@@ -1,0 +1,18 @@
+#!/bin/bash
+# Builds everything and runs every test on a Debian machine; installs what is missing first.
+cd "$(dirname "$0")"
+SUDO=; [ "$(id -u)" = 0 ] || SUDO=sudo
+missing=
+for package in mono-devel libmono-system-windows-forms4.0-cil xvfb xauth; do
+    dpkg -s $package >/dev/null 2>&1 || missing="$missing $package"
+done
+if [ -n "$missing" ]; then
+    $SUDO apt-get update -q && DEBIAN_FRONTEND=noninteractive $SUDO apt-get install -y -q $missing || exit 1
+fi
+export MONO_IOMAP=all
+xvfb-run -a dotnet test RENDANOR.sln 2>&1 | tee test.log
+status=${PIPESTATUS[0]}
+awk '/^(Passed|Failed)!/ { for (i = 1; i <= NF; i++) { if ($i == "Failed:") f += $(i+1); if ($i == "Passed:") p += $(i+1) } }
+     END { printf "%d passed, %d failed\n", p, f }' test.log
+rm -f test.log
+exit $status
