@@ -4,6 +4,7 @@ namespace RENDANOR.EventMessaging
 {
     /// <summary>
     /// Listener for generic event messages.
+    /// Subscribe and Unsubscribe take the message type to listen for.
     /// </summary>
     public interface IGenericSubscriber
     {

@@ -4,6 +4,7 @@ namespace RENDANOR.EventMessaging
 {
     /// <summary>
     /// Subscription details, Chennel number, Type filter etc.
+    /// Decides whether a published message's details belong to this subscription.
     /// </summary>
     public interface ISubscription
     {

@@ -15,8 +15,11 @@ namespace RENDANOR.Examples
                 case "tdms":
                     TdmsExample.Run(target ?? "example.tdms");
                     return 0;
+                case "messages":
+                    MessagesExample.Run(target ?? "messages");
+                    return 0;
                 default:
-                    Console.WriteLine("usage: RENDANOR.Examples.exe tdms <file>");
+                    Console.WriteLine("usage: RENDANOR.Examples.exe tdms <file> | messages <folder>");
                     return 1;
             }
         }

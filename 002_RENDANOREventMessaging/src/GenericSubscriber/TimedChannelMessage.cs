@@ -1,20 +1,19 @@
-using RENDANOR.TDMS.ReadWrite;
+using RENDANOR.TDMS.Writer;
+using System.Collections.Generic;
 
 namespace RENDANOR.EventMessaging.GenericSubscriber
 {
     /// <summary>
-    /// Holds one timestamp and a value per named channel, all in a single group.
+    /// Holds one timestamp and a value per named channel, all in a single group. Published on
+    /// its own, it writes itself; inside TimedChannelMessages the adapter writes its points.
     /// </summary>
-    public class TimedChannelMessage : EventAggregatorMessage, ISupportTdms
+    public partial class TimedChannelMessage : EventAggregatorMessage, ISupportTdms
     {
-        public string ChannelGroup { get; }
-        public string TimingChannelName { get; }
         public TimedChannelPoint TimedChannelPoint { get; }
 
         public TimedChannelMessage(string ChannelGroup, string TimingChannelName, TimedChannelPoint TimedChannelPoint)
+            : this(ChannelGroup, TimingChannelName, new List<TimedChannelPoint> { TimedChannelPoint })
         {
-            this.ChannelGroup = ChannelGroup;
-            this.TimingChannelName = TimingChannelName;
             this.TimedChannelPoint = TimedChannelPoint;
         }
 
@@ -22,17 +21,20 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
         /// The timestamp goes to the timing channel and each value goes to a channel named by its
         /// key. Every key must match a channel created in the file description.
         /// </summary>
-        public void AppendToTdms(TdmsReaderWriter tdmsWriter, ISubscription subscription)
+        public void AppendToTdms(TdmsWriter tdmsWriter, ISubscription subscription)
         {
-            tdmsWriter.AppendDataToChannel(ChannelGroup, TimingChannelName, TimedChannelPoint.timeStamp, TdmsSupportedDataTypes.DateTime);
-
-            foreach (System.Collections.Generic.KeyValuePair<string, double> valuePair in TimedChannelPoint.ChannelValuePairs)
+            foreach (TimedChannelPoint TimedChannelPoint in TimedChannelPoints)
             {
-                tdmsWriter.AppendDataToChannel(ChannelGroup, valuePair.Key, valuePair.Value, TdmsSupportedDataTypes.DoubleFloat);
+                tdmsWriter.AppendDataToChannel(ChannelGroup, TimingChannelName, TimedChannelPoint.timeStamp, TdmsSupportedDataTypes.DateTime);
+
+                foreach (System.Collections.Generic.KeyValuePair<string, double> valuePair in TimedChannelPoint.ChannelValuePairs)
+                {
+                    tdmsWriter.AppendDataToChannel(ChannelGroup, valuePair.Key, valuePair.Value, TdmsSupportedDataTypes.Double);
+                }
             }
         }
 
-        public void CreateProperties(TdmsReaderWriter tdmsWriter, ISubscription subscription)
+        public void CreateProperties(TdmsWriter tdmsWriter, ISubscription subscription)
         {
 
         }

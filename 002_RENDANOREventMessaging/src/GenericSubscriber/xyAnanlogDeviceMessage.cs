@@ -1,4 +1,4 @@
-using RENDANOR.TDMS.ReadWrite;
+using RENDANOR.TDMS.Writer;
 using System;
 
 namespace RENDANOR.EventMessaging.GenericSubscriber
@@ -17,7 +17,7 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
             this.publicationDetails = message.publicationDetails;
         }
 
-        public void AppendToTdms(TdmsReaderWriter tdmsWriter, ISubscription subscription)
+        public void AppendToTdms(TdmsWriter tdmsWriter, ISubscription subscription)
         {
             AnalogChannelSubscription analogSubscription = subscription as AnalogChannelSubscription;
 
@@ -25,15 +25,15 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
             // cast gives null and the code throws.
             tdmsWriter.AppendWaveforms<short>(internalMessage.GetWaveforms(analogSubscription));
 
-            string channelGroupName = analogSubscription.subscribedChannel[0].FileDestination.GroupName;
+            string channelGroupName = analogSubscription.subscribedSources[0].FileDestination.GroupName;
             // Timestamps from every channel go to one "#TimingChannel#" channel in the group of
             // the first subscribed channel.
             tdmsWriter.AppendDataToChannel(channelGroupName, "#TimingChannel#", internalMessage.Timestamps.ToArray(), TdmsSupportedDataTypes.DateTime);
         }
 
-        public void CreateProperties(TdmsReaderWriter tdmsWriter, ISubscription subscription)
+        public void CreateProperties(TdmsWriter tdmsWriter, ISubscription subscription)
         {
-            foreach (SubscribedAnalogChannel channel in (subscription as AnalogChannelSubscription).subscribedChannel)
+            foreach (SubscribedAnalogChannel channel in (subscription as AnalogChannelSubscription).subscribedSources)
             {
                 // The first assignment is always overwritten. The start time is the first
                 // timestamp, and an empty Timestamps list throws.

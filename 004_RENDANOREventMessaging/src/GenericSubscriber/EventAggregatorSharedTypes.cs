@@ -1,11 +1,15 @@
 using System;
 using RENDANOR.EventMessaging;
+using System.Runtime.InteropServices;
 
 namespace RENDANOR.EventMessaging.GenericSubscriber
 {
     /// <summary>
     /// Generic CAN message structure
+    /// The string and array fields are references, so Sequential layout fixes the field order but
+    /// not a flat binary size.
     /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
     public struct GenericCanMessageStruct
     {
         /// <summary>
@@ -30,13 +34,16 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
         public uint DLC;
         /// <summary>
         /// Data
+        /// Nothing shown checks that Data's length matches DLC.
         /// </summary>
         public Byte[] Data;
     }
 
     /// <summary>
     /// Generic LIN message structure
+    /// Same shape as the CAN struct, but with no identifier field.
     /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
     public struct GenericLinMessageStruct
     {
         /// <summary>

@@ -6,6 +6,8 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
     /// <summary>
     /// Accepts only AnalogChannelSubscription and puts the writer behind SlowFileIoProxy; an
     /// optional converter transforms each message before it is written.
+    /// Sends every call through a SlowFileIoProxy that wraps a TdmsFileWriterAdapter. An optional
+    /// converter can reshape a message before it is written.
     /// </summary>
     public class TdmsFileTypeStrategy : IFileTypeStrategy
     {
@@ -24,6 +26,10 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
             this.converter = converter;
         }
 
+        /// <summary>
+        /// Only an AnalogChannelSubscription is accepted. Any other subscription, or null, throws
+        /// ArgumentException.
+        /// </summary>
         private void CheckAndAddSubsription(ISubscription SubscriptionDetails,TdmsFileDescription tdmsFileDescription)
         {
             if (SubscriptionDetails is AnalogChannelSubscription)
@@ -46,6 +52,8 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
         public void WriteToFile(EventAggregatorMessage Message)
         {
             // Without a converter the message is passed through unchanged.
+            // When a converter is present, its result is what gets written. The adapter ignores a
+            // null result.
             if (converter != null)
             {
                 tdmsFileHandler.WriteToFile(converter.Convert(Message));

@@ -13,6 +13,7 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
         TdmsWriter tdmsWriter;
 
         bool FileReadyToWrite;
+        bool TimestampsWritten;
         string CurrentFilePath;
         readonly TdmsFileProperties TdmsFile;
 
@@ -76,6 +77,9 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
                 tdmsWriter.SaveFile();
                 // Set last, so a failure anywhere above leaves writes rejected.
                 FileReadyToWrite = true;
+                // Clearing TimestampsWritten makes every new file get its start properties from
+                // the first message written to it.
+                TimestampsWritten = false;
             }
         }
 
@@ -146,11 +150,18 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
                     {                                                
                         foreach (TimedChannelPoint point in timedChannelMessage.TimedChannelPoints)
                         {
-                            tdmsWriter.AppendDataToChannel(timedChannelMessage.ChannelGroup, timedChannelMessage.TimingChannelName, point.timeStamp, TdmsSupportedDataTypes.Timestamp);
+                            tdmsWriter.AppendDataToChannel(timedChannelMessage.ChannelGroup, timedChannelMessage.TimingChannelName, point.timeStamp, TdmsSupportedDataTypes.DateTime);
                             foreach (KeyValuePair<string,double> channelValuePair in point.ChannelValuePairs)
                                 tdmsWriter.AppendDataToChannel(timedChannelMessage.ChannelGroup, channelValuePair.Key, channelValuePair.Value, TdmsSupportedDataTypes.Double);                                                                                 
                         }
                     }
+                }
+                // Other messages that can write themselves do so.
+                else if (Message is ISupportTdms)
+                {
+                    ISupportTdms tdmsMessage = Message as ISupportTdms;
+                    CreateTimestamps(tdmsMessage);
+                    tdmsMessage.AppendToTdms(tdmsWriter, SubscriptionDetails);
                 }
                 else
                     throw (new InvalidCastException(Message.ToString()));
@@ -160,6 +171,19 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
                 if (GetFileSize() > TdmsFile.maxFileSize)
                   ReplaceFile();
             }
+        }
+
+        /// <summary>
+        /// Start properties are written only once per file, taken from the first message.
+        /// TimestampsWritten is set even when the message's CreateProperties does nothing.
+        /// </summary>
+        private void CreateTimestamps(ISupportTdms msg)
+        {
+            if (!TimestampsWritten)
+            {
+                msg.CreateProperties(tdmsWriter, SubscriptionDetails);
+            }
+            TimestampsWritten = true;
         }
 
         /// <summary>

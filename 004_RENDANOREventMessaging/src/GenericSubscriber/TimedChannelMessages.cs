@@ -24,7 +24,7 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
     /// <summary>
     /// Points for one channel group; TimingChannelName receives the timestamps.
     /// </summary>
-    public class TimedChannelMessage
+    public partial class TimedChannelMessage
     {
         public string ChannelGroup { get; }
         public string TimingChannelName { get; }
@@ -40,6 +40,8 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
 
     /// <summary>
     /// One timestamp and the values that belong to it, keyed by channel name within the group.
+    /// Pairs one timestamp with the channel values sampled at that moment. A list allows duplicate
+    /// channel names.
     /// </summary>
     public class TimedChannelPoint
     {

@@ -15,6 +15,7 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
         /// <summary>
         /// Parameterless constructor and public setters are what XmlSerializer needs to rebuild
         /// frames.
+        /// A parameterless constructor and public setters let XmlSerializer rebuild frames.
         /// </summary>
         public XnetFrame()
         { }
@@ -45,7 +46,18 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
         public uint CanTimingType { get; set; }
         public double CanTxTime { get; set; }
 
+        /// <summary>
+        /// Signals is null after the parameterless constructor, so this throws unless Signals has
+        /// been set.
+        /// </summary>
+        public void AddSignal(XnetSignal signal)
+        {
+            this.Signals.Add(signal);
+        }
+
     /// <summary>
+    /// First() throws when no signal has this name. When several share the name, the first one
+    /// is returned.
     /// Throws InvalidOperationException when no signal has that name and returns the first match
     /// among duplicates.
     /// </summary>

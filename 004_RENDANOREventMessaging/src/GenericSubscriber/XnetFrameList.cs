@@ -3,6 +3,9 @@ using System.Xml.Serialization;
 
 namespace RENDANOR.EventMessaging.GenericSubscriber
 {
+    /// <summary>
+    /// GetList returns the live list, so changes made through it alter this object.
+    /// </summary>
     public class XnetFrameList 
     {
         List<XnetFrame> xnetFrames = new List<XnetFrame>();

@@ -6,6 +6,9 @@ using System.Xml.Serialization;
 
 namespace RENDANOR.EventMessaging.GenericSubscriber
 {
+    /// <summary>
+    /// GetList returns the live list, so changes made through it alter this object.
+    /// </summary>
     public class XnetSignalList
     {
         List<XnetSignal> xnetSignals = new List<XnetSignal>();
@@ -29,6 +32,9 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
     /// </summary>
     public static class XnetSerializer
     {
+        /// <summary>
+        /// An existing file is overwritten.
+        /// </summary>
         public static void SerializeAsXml(List<XnetFrame> frames, string filename)
         {
 
@@ -40,6 +46,10 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
             }
         }
 
+        /// <summary>
+        /// DTD processing is prohibited and no resolver is set, so an XML file cannot pull in
+        /// external entities.
+        /// </summary>
         public static List<XnetFrame> DeserializeFromXml(string filename)
         {
             var serializer = new XmlSerializer(typeof(List<XnetFrame>));
@@ -60,6 +70,7 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
     {
         /// <summary>
         /// Needed by XmlSerializer to create signals while deserializing.
+        /// Public setters and the parameterless constructor are required for XML round-tripping.
         /// </summary>
         public XnetSignal()
         {

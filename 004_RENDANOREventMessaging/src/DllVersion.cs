@@ -1,0 +1,38 @@
+using System;
+
+namespace RENDANOR.EventMessaging
+{
+    public static class DllVersion
+    {
+        /// <summary>
+        /// This is a fixed build date and does not come from the assembly.
+        /// </summary>
+        public static string GetDate()
+        {
+            return "2026.12.14";
+        }
+
+        public static string GetVersion()
+        {
+            var version = System.Reflection.Assembly.GetAssembly(typeof(DllVersion)).GetName().Version.ToString();
+            return version;
+        }
+
+        public static string GetName()
+        {
+            // The namespace name is returned as the library name.
+            var version = typeof(DllVersion).Namespace;
+            return version;
+        }
+
+        public static string GetNameAndVersion()
+        {
+            return GetName() + ": " + GetVersion();
+        }
+
+        public static string GetNameVersionAndDate()
+        {
+            return GetName() + ": " + GetVersion() + " - " + GetDate();
+        }
+    }
+}
