@@ -56,15 +56,16 @@ namespace MesSyStreaming.TestStandInterface
         }
 
         /// <summary>
-        /// A null result from GetGenericCanMessages falls back to the plain conversion.
+        /// Only packets from CAN sources are decoded; other packets fall back to the plain
+        /// conversion.
         /// </summary>
         private Byte[] XnetConversion(MesSyCanLinMessage canLinMessage, MesSyCanLinSubscriptionDetails Subscription)
         {
-            var genericMsgs = MesSyCanLinMessageSupport.GetGenericCanMessages(canLinMessage, Subscription);
+            var genericMsgs = MesSyCanLinMessageSupport.GetGenericMessages(canLinMessage, Subscription);
 
-            if (genericMsgs != null)
+            if (genericMsgs != null && genericMsgs.TrueForAll(msg => msg is GenericCanMessage))
             {
-                return MessageToBytes(genericMsgs);
+                return MessageToBytes(genericMsgs.Cast<GenericCanMessage>().ToList());
             }
             else
             {

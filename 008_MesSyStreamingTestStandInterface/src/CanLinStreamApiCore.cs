@@ -24,9 +24,24 @@ namespace MesSyStreaming.TestStandInterface
 
         // ###################################################################################################
 
+        private static ExtAppSubscriberServer stationPanelServer;
+        private static readonly object stationPanelLock = new object();
+
+        /// <summary>
+        /// The first core serves the station panel over its pipe, once per process: a connected
+        /// panel gets the CAN/LIN messages of its subscription. The timer is re-armed after each
+        /// poll, because a poll waits for the panel's next request.
+        /// </summary>
         public CanLinStreamApiCore()
         {
-
+            lock (stationPanelLock)
+            {
+                if (stationPanelServer != null) { return; }
+                stationPanelServer = new ExtAppSubscriberServer(eventAggregator, "MesSy.StationPanel.Pipe");
+            }
+            stationPanelServer.ConnectedEvent += StationPanelClientConnected;
+            stationPanelServer.DisconnectedEvent += StationPanelClientDisconnected;
+            tickTimer = new Timer(state => { stationPanelServer.ProvideMessages<MesSyCanLinMessage, MesSyCanLinSubscriptionDetails>(); tickTimer?.Change(100, Timeout.Infinite); }, null, 100, Timeout.Infinite);
         }
 
         /// <summary>

@@ -44,11 +44,13 @@ namespace MesSyStreaming.TestStandInterface
         {
             if (message is MesSyCanLinMessage)
             {
-                List<TimedChannelPoint> channelPoints = new List<TimedChannelPoint>();
                 TimedChannelMessages messages = new TimedChannelMessages();
 
-                var GenericCanMessages = MesSyCanLinMessageSupport.GetGenericCanMessages((message as MesSyCanLinMessage), subscriptionDetails);
-                var GenericLinMessages = MesSyCanLinMessageSupport.GetGenericLinMessages((message as MesSyCanLinMessage), subscriptionDetails);
+                // CAN records are parsed only from CAN sources and serial records only from
+                // serial sources.
+                var GenericMessages = MesSyCanLinMessageSupport.GetGenericMessages((message as MesSyCanLinMessage), subscriptionDetails) ?? new List<EventAggregatorMessage>();
+                var GenericCanMessages = GenericMessages.OfType<GenericCanMessage>();
+                var GenericLinMessages = GenericMessages.OfType<GenericLinMessage>();
 
                 var filteredCanMessages = GenericCanMessages.Where(h =>
                                                 mapping.ContainsFrameID(h.Id) &
@@ -78,8 +80,8 @@ namespace MesSyStreaming.TestStandInterface
                         singnalValues.Add(new KeyValuePair<string, double>(signalDestination.TdmsChannel, singnalValue));
                     }
                     var TimestampCorrection = GetTimestampCorrection(canMessage.TimeStamp);
-                    // channelPoints is shared across the loop, so each message added below refers
-                    // to the list with all points gathered so far.
+                    // Each message gets its own points.
+                    List<TimedChannelPoint> channelPoints = new List<TimedChannelPoint>();
                     channelPoints.Add(new TimedChannelPoint(fileCreationTime + TimestampCorrection, singnalValues));
 
                     messages.Add(new TimedChannelMessage(frameDestination.ChannelGroupName, TimingChannelName, channelPoints));
@@ -94,10 +96,18 @@ namespace MesSyStreaming.TestStandInterface
                     var id = linMessage.Data[2];
                     FrameDestination frameDestination = mapping.GetFrameDestination(linMessage.Data[2]);
                     List<KeyValuePair<string, double>> singnalValues = new List<KeyValuePair<string, double>>();
+                    // The signals are read from the frame's data bytes that follow the frame id.
+                    byte[] payload = linMessage.Data.Skip(3).ToArray();
+                    foreach (var signalDestination in frameDestination.signalDestinations)
+                    {
+                        var singnalValue = xnetFile.GetSignalValue(id, signalDestination.SignalName, payload);
+                        singnalValues.Add(new KeyValuePair<string, double>(signalDestination.TdmsChannel, singnalValue));
+                    }
+                    var TimestampCorrection = GetTimestampCorrection(linMessage.TimeStamp);
+                    List<TimedChannelPoint> channelPoints = new List<TimedChannelPoint>();
+                    channelPoints.Add(new TimedChannelPoint(fileCreationTime + TimestampCorrection, singnalValues));
 
-                    throw new Exception("I came this far.");
-
-
+                    messages.Add(new TimedChannelMessage(frameDestination.ChannelGroupName, TimingChannelName, channelPoints));
                 }
                 #endregion
                 return messages;

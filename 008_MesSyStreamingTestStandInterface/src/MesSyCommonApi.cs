@@ -6,13 +6,14 @@ namespace MesSyStreaming.TestStandInterface
     public class AsciiFileProperties
     {
         public string filePath { get; }
-        public int maxFileSize { get; } // [MB]
+        public int maxFileSize { get; } // [byte]
         public int fileFormat { get; }
 
-        public AsciiFileProperties(string filePath, int maxFileSize, int fileFormat)
+        public AsciiFileProperties(string filePath, int maxFileSizeInMegaByte, int fileFormat)
         {
             this.filePath = filePath;
-            this.maxFileSize = maxFileSize;
+            // Megabytes to bytes, the unit AsciiFileWriter compares with the file length.
+            this.maxFileSize = maxFileSizeInMegaByte * 1024 * 1024;
             this.fileFormat = fileFormat;
         }
     }

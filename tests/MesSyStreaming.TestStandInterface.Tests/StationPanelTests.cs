@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+using MesSyStationPanel;
+using Newtonsoft.Json.Linq;
+using RENDANOR.EventMessaging.GenericSubscriber;
+using Xunit;
+
+namespace MesSyStreaming.TestStandInterface.Tests
+{
+    [Collection("devices")]
+    public class StationPanelTests
+    {
+        [Fact]
+        public void PanelReceivesTheStreamedCanLinMessages()
+        {
+            CanLinStreamApi.DummyCommand();
+            Assert.False(StationPanelClient.ConnectedToServer());
+            Assert.True(StationPanelClient.TryToConnect("panel", new[] { "127.0.0.1" }, new[] { Devices.CanLinPort }, new[] { 0 }, new[] { 2 }, new[] { "LIN" }));
+            Folder.Wait(1000);
+            Assert.True(StationPanelClient.GetMessages(out string messages));
+            JArray received = JArray.Parse(messages);
+            Assert.InRange(received.Count, 1, 10);
+            Assert.Equal("127.0.0.1", (string)received[0]["publicationDetails"]["IpAddress"]);
+            Assert.Equal(2, (int)received[0]["publicationDetails"]["ControllerSourceToStream"]);
+            Assert.Equal(0x6D, (int)received[0]["Data"][3]);
+            StationPanelClient.Disconnect();
+            Folder.Wait(500);
+            Assert.False(PublisherSubscriberManagerSingleton.Instance.GetSubscriber("StationPanelStream", out _));
+        }
+
+        [Fact]
+        public void SubscriptionsMatchDeviceControllerAndSource()
+        {
+            var subscription = new MesSyCanLinSubscriptionDetails("10.0.0.1", 1, 0, 2, "LIN");
+            Assert.True(subscription.SubscriptionMatches(new MesSyCanLinPublicationDetails("10.0.0.1", 0, 2)));
+            Assert.False(subscription.SubscriptionMatches(new MesSyCanLinPublicationDetails("10.0.0.2", 0, 2)));
+            Assert.False(subscription.SubscriptionMatches(new MesSyCanLinPublicationDetails("10.0.0.1", 1, 2)));
+            Assert.False(subscription.SubscriptionMatches(new MesSyCanLinPublicationDetails("10.0.0.1", 0, 3)));
+            Assert.False(subscription.SubscriptionMatches(new PublicationString("10.0.0.1")));
+            Assert.Throws<System.Exception>(() => new CanLinStreamApiCore().ConfigureTrace("x", null, new[] { "a", "b" }, new[] { 1, 1 }, new[] { 0 }, new[] { 0, 0 }, new[] { "", "" }, 0, "x", 1, 1));
+        }
+    }
+}
