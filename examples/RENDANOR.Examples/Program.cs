@@ -21,8 +21,11 @@ namespace RENDANOR.Examples
                 case "streaming":
                     StreamingExample.Run(target ?? "streaming", args.Length > 2 ? args[2] : "127.0.0.1", args.Length > 3 ? int.Parse(args[3]) : 5001, args.Length > 4 ? int.Parse(args[4]) : 5000);
                     return 0;
+                case "dialogs":
+                    DialogsExample.Run(target ?? "dialogs");
+                    return 0;
                 default:
-                    Console.WriteLine("usage: RENDANOR.Examples.exe tdms <file> | messages <folder> | streaming <folder> [ip canLinPort analogPort]");
+                    Console.WriteLine("usage: RENDANOR.Examples.exe tdms <file> | messages <folder> | streaming <folder> [ip canLinPort analogPort] | dialogs <folder>");
                     return 1;
             }
         }

@@ -272,9 +272,13 @@ namespace RENDANOR.LTT.ViewModels.Dialogs.TestStationOverview
             content = content.Replace('\n', '\r');
             string[] lines = content.Split(new char[] { '\r' }, StringSplitOptions.RemoveEmptyEntries);
             char separator = ',';
-            // The separator is taken from the first line only: a comma if it has one, otherwise a
-            // tab.
-            if (!lines[0].Contains(","))
+            // The separator is taken from the first line only: a semicolon if it has one (Export
+            // writes "; "), else a comma if it has one, otherwise a tab.
+            if (lines[0].Contains(";"))
+            {
+                separator = ';';
+            }
+            else if (!lines[0].Contains(","))
             {
                 separator = '\t';
             }

@@ -1,0 +1,11 @@
+namespace RENDANOR.LTT.Config
+{
+    /// <summary>
+    /// The main LTT configuration (MainConfig.xml).
+    /// </summary>
+    public class LttMainConfig
+    {
+        public PathSettings Paths { get; set; } = new PathSettings();
+        public ScannerSettings ScannerSettings { get; set; } = new ScannerSettings();
+    }
+}
