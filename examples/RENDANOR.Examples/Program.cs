@@ -24,8 +24,11 @@ namespace RENDANOR.Examples
                 case "dialogs":
                     DialogsExample.Run(target ?? "dialogs");
                     return 0;
+                case "mdf":
+                    MdfExample.Run(target ?? "example.mf4");
+                    return 0;
                 default:
-                    Console.WriteLine("usage: RENDANOR.Examples.exe tdms <file> | messages <folder> | streaming <folder> [ip canLinPort analogPort] | dialogs <folder>");
+                    Console.WriteLine("usage: RENDANOR.Examples.exe tdms <file> | messages <folder> | streaming <folder> [ip canLinPort analogPort] | dialogs <folder> | mdf <file>");
                     return 1;
             }
         }

@@ -17,7 +17,7 @@ namespace MDF4Lib
         public ChannelModel Parent;
         public List<ChannelModel> Children = new List<ChannelModel>();
         public string Name, DisplayName, Description, ExtendedNamePrefix, MessageName;
-        public int Kind, DataType, Flags, SyncType, CompositionType, ComponentType, VlsdIndex;
+        public int Kind, DataType, Flags, SyncType, CompositionType, ComponentType;
         public uint ByteOffset, BitCount, InvalBitPos;
         public byte BitOffset, Precision = 0xFF;
         public bool IsMaster;
@@ -56,7 +56,7 @@ namespace MDF4Lib
             {
                 Group = group, Parent = parent, Kind = kind, Name = name, ByteOffset = byteOffset, BitCount = bitCount, DataType = dataType,
                 Comment = comment, Unit = unit, Conversion = conversion, Source = source, Flags = flags, InvalBitPos = invalBitPos,
-                BitOffset = bitOffset, SizeChannel = sizeChannel, VlsdIndex = kind == Vlsd ? group.AllChannels.Count(c => c.Kind == Vlsd) : -1
+                BitOffset = bitOffset, SizeChannel = sizeChannel
             };
             if (conversion != null)
             {
@@ -152,7 +152,7 @@ namespace MDF4Lib
         {
             if (Kind == Vlsd)
             {
-                return VlsdIndex < record.Vlsd.Count ? record.Vlsd[VlsdIndex] ?? new byte[0] : new byte[0];
+                return record.Vlsd.TryGetValue(ByteOffset, out byte[] value) ? value : new byte[0];
             }
             int length = Kind == Mlsd ? (int)Math.Min(SizeChannel.RawInt64(record), BitCount / 8) : (int)BitCount / 8;
             var result = new byte[Math.Max(0, Math.Min(length, record.Bytes.Length - (int)ByteOffset))];
@@ -240,11 +240,7 @@ namespace MDF4Lib
         {
             if (Kind == Vlsd)
             {
-                while (record.Vlsd.Count <= VlsdIndex)
-                {
-                    record.Vlsd.Add(null);
-                }
-                record.Vlsd[VlsdIndex] = (byte[])value.Clone();
+                record.Vlsd[ByteOffset] = (byte[])value.Clone();
                 return;
             }
             record.Ensure(Group.RecordBytes);

@@ -97,6 +97,12 @@ namespace MDF4Lib
         }
 
         /// <summary>
+        /// A copy of a table entry for the wrapper, its result conversion as a new native pointer.
+        /// </summary>
+        internal static TableEntry Export(TableEntry e) => e == null ? null :
+            new TableEntry { Min = e.Min, Max = e.Max, Value = e.Value, Key = e.Key, Text = e.Text, Conversion = (IntPtr)Native.New<IConversion>(e.Sub) };
+
+        /// <summary>
         /// The inverse of an identity or linear conversion; null for the others.
         /// </summary>
         internal ConversionModel InverseConversion =>

@@ -48,7 +48,7 @@ namespace MDF4Lib
         /// What the file takes on disk: its blocks and the records written so far.
         /// </summary>
         internal ulong EstimatedSize() =>
-            (ulong)(64 + Groups.Sum(g => 256 + g.AllChannels.Count() * 160 + g.Records.Sum(r => r.Bytes.Length + r.Vlsd.Sum(v => (v?.Length ?? 0) + 4)))
+            (ulong)(64 + Groups.Sum(g => 256 + g.AllChannels.Count() * 160 + g.Records.Sum(r => r.Bytes.Length + r.Vlsd.Values.Sum(v => v.Length + 4)))
                 + Attachments.Sum(a => 96 + (a.Embedded?.Length ?? 0)) + Events.Count * 96);
     }
 

@@ -530,7 +530,7 @@ namespace MDF4Lib
         public string GetFormulaText<E>(int syntaxVersion, ref E errorCode) where E : struct => M.Formula;
         public uint GetTableEntryCount<E>(ref E errorCode) where E : struct => (uint)(M.IsStatusTable ? M.Main.Table.Count : M.Table.Count);
         public uint GetStatusStringTableEntryCount<E>(ref E errorCode) where E : struct => (uint)(M.IsStatusTable ? M.Table.Count : 0);
-        public TableEntry[] GetTableEntries(bool statusTable) => (statusTable ? M : M.IsStatusTable ? M.Main : M).Table.ToArray();
-        public TableEntry GetTableDefault() => M.Default;
+        public TableEntry[] GetTableEntries(bool statusTable) => (statusTable ? M : M.IsStatusTable ? M.Main : M).Table.Select(ConversionModel.Export).ToArray();
+        public TableEntry GetTableDefault() => ConversionModel.Export(M.Default);
     }
 }

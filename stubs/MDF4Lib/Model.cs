@@ -148,15 +148,16 @@ namespace MDF4Lib
     }
 
     /// <summary>
-    /// One record: the fixed-length bytes, and the variable-length values of the VLSD channels.
+    /// One record: the fixed-length bytes, and the variable-length values of the VLSD channels by
+    /// the byte offset of their slot.
     /// </summary>
     [Serializable]
     public class RecordModel
     {
         public byte[] Bytes = new byte[0];
-        public List<byte[]> Vlsd = new List<byte[]>();
+        public Dictionary<uint, byte[]> Vlsd = new Dictionary<uint, byte[]>();
 
-        internal RecordModel Clone() => new RecordModel { Bytes = (byte[])Bytes.Clone(), Vlsd = Vlsd.ToList() };
+        internal RecordModel Clone() => new RecordModel { Bytes = (byte[])Bytes.Clone(), Vlsd = new Dictionary<uint, byte[]>(Vlsd) };
 
         internal void Ensure(int length)
         {
