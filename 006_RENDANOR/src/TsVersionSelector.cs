@@ -63,7 +63,7 @@ namespace RENDANOR {
 						error = "TestStand Version Selector did not finish within " + timeoutSeconds + " s";
 						break;
 					}
-					Thread.Sleep(pollMilliseconds);
+					System.Threading.Thread.Sleep(pollMilliseconds);
 				}
 				context.Post(state => WaitForTestStandVersionSelectorCompleted?.Invoke(this, error), null);
 			});

@@ -58,7 +58,7 @@ namespace RENDANOR.LTT.TS
 			if (!context.Step.StepType.Name.Contains("LttLimitTest"))
 			{
                 // This is not an LTT limit test so just ignore it.
-				Marshal.ReleaseComObject(context);
+				ReleaseComObject(context);
 				context = null;
 				return;
 			}
@@ -146,12 +146,12 @@ namespace RENDANOR.LTT.TS
 			}
 
 			// Dispose of the COM objects.
-			Marshal.ReleaseComObject(meas);
-			Marshal.ReleaseComObject(sign);
-			Marshal.ReleaseComObject(limi);
-			Marshal.ReleaseComObject(dutT);
-			Marshal.ReleaseComObject(st);
-			Marshal.ReleaseComObject(context);
+			ReleaseComObject(meas);
+			ReleaseComObject(sign);
+			ReleaseComObject(limi);
+			ReleaseComObject(dutT);
+			ReleaseComObject(st);
+			ReleaseComObject(context);
 			meas = null;
 			sign = null;
 			limi = null;
@@ -409,7 +409,11 @@ namespace RENDANOR.LTT.TS
         #region pvt  ---------------------------------------------------------
         private void ReleaseComObject(object obj)
 		{
-			Marshal.ReleaseComObject(obj);
+			// Only COM objects are released; TestStand objects of a plain .NET host are not.
+			if (Marshal.IsComObject(obj))
+			{
+				Marshal.ReleaseComObject(obj);
+			}
 			// Only the local parameter is cleared; the caller's reference is left as it was.
 			obj = null;
 		}

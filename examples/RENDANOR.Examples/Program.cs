@@ -27,8 +27,11 @@ namespace RENDANOR.Examples
                 case "mdf":
                     MdfExample.Run(target ?? "example.mf4");
                     return 0;
+                case "ltt":
+                    LttExample.Run(target ?? "ltt");
+                    return 0;
                 default:
-                    Console.WriteLine("usage: RENDANOR.Examples.exe tdms <file> | messages <folder> | streaming <folder> [ip canLinPort analogPort] | dialogs <folder> | mdf <file>");
+                    Console.WriteLine("usage: RENDANOR.Examples.exe tdms <file> | messages <folder> | streaming <folder> [ip canLinPort analogPort] | dialogs <folder> | mdf <file> | ltt <folder>");
                     return 1;
             }
         }

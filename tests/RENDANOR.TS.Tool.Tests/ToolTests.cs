@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Thread = System.Threading.Thread;
 using System.Windows.Forms;
 using NationalInstruments.TestStand.Interop.API;
 using Xunit;

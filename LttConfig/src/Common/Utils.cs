@@ -28,6 +28,15 @@ namespace RENDANOR.Common
         }
 
         /// <summary>
+        /// The first whole number in the text ("%.2f" gives 2); defaultValue when it has none.
+        /// </summary>
+        public static double ExtractNumberFromString(string text, double defaultValue)
+        {
+            System.Text.RegularExpressions.Match match = System.Text.RegularExpressions.Regex.Match(text ?? "", @"\d+");
+            return match.Success ? double.Parse(match.Value, CultureInfo.InvariantCulture) : defaultValue;
+        }
+
+        /// <summary>
         /// The value stored under key; a missing key throws KeyNotFoundException.
         /// </summary>
         public static object GetExpandoValue(this ExpandoObject expando, string key)

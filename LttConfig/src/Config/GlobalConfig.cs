@@ -49,6 +49,14 @@ namespace RENDANOR.LTT.Config
             }
         }
 
+        /// <summary>
+        /// What is recorded, and where (DataRecordingConfig.xml), read anew on each call.
+        /// </summary>
+        public static LttDataRecordingConfig LoadDataRecordingConfig()
+        {
+            return Load<LttDataRecordingConfig>("DataRecordingConfig.xml");
+        }
+
         public static void SaveMainConfig()
         {
             lock (locker)

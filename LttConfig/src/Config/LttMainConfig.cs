@@ -7,5 +7,7 @@ namespace RENDANOR.LTT.Config
     {
         public PathSettings Paths { get; set; } = new PathSettings();
         public ScannerSettings ScannerSettings { get; set; } = new ScannerSettings();
+        public LttSettings LttSettings { get; set; } = new LttSettings();
+        public DbSettings DbSettings { get; set; } = new DbSettings();
     }
 }

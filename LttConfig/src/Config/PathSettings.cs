@@ -8,5 +8,6 @@ namespace RENDANOR.LTT.Config
         public string ErrorOverviewBasePath { get; set; } = "ErrorOverview/<ProjectID>";
         public string TemporaryErrorOverviewFilePattern { get; set; } = "<ProjectID>_<TestOrderID>_temporary.csv";
         public string GlobalErrorOverviewFilePattern { get; set; } = "<ProjectID>_<TestOrderID>.csv";
+        public string DataLogsBasePath { get; set; } = "DataLogs";
     }
 }

@@ -1,0 +1,8 @@
+namespace RENDANOR.LTT.MesDat
+{
+    public enum ModelDirection
+    {
+        Read,
+        Write
+    }
+}
