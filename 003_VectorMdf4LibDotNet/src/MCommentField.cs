@@ -129,12 +129,16 @@ namespace Vector.Mdf4LibDotNet
         }
 
         /// <summary>
-        /// This always reports eNotImplemented and returns null.
+        /// The node (&lt;tree&gt;) of an XML comment that holds this field; null for a top-level field.
         /// </summary>
         public ICommentNode GetParentNode(ref ErrorCode errorCode)
         {
-            errorCode = ErrorCode.eNotImplemented;
-            return null;
+            if (m_pInterface == null)
+            {
+                errorCode = ErrorCode.eAlreadyClosed;
+                return null;
+            }
+            return Native.Wrap(m_pInterface->GetParentNode(ref errorCode));
         }
         #endregion
 

@@ -395,6 +395,7 @@ namespace Vector.Mdf4LibDotNet
             m_LogSinks.Clear();
             if (m_pInterface != null)
             {
+                m_pInterface->Close();
                 MDF4Lib.Native.Release(m_pInterface);
                 m_pInterface = null;
             }

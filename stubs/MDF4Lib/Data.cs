@@ -226,9 +226,12 @@ namespace MDF4Lib
             return 0;
         }
 
+        /// <summary>
+        /// What was written reaches the disk; the file stays unfinished until it is closed.
+        /// </summary>
         protected override void LastReleased()
         {
-            Storage.Save(Group.File);
+            Storage.Save(Group.File, !Group.File.Closed);
         }
     }
 

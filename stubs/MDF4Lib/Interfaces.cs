@@ -89,6 +89,7 @@ namespace MDF4Lib
         public Field GetStandardCommentFieldProperties<E>(int type, ref E errorCode) where E : struct => M.StandardField(type) ?? Native.Fail<Field, E>(ref errorCode, Err.eNotFound);
         public Field GetAdditionalCommentFieldProperties<E>(ulong index, ref E errorCode) where E : struct => Native.At(M.AdditionalFields, index, ref errorCode);
         public Field[] GetAdditionalCommentFieldPropertiesList<E>(ref E errorCode) where E : struct => M.AdditionalFields.ToArray();
+        public void Close() => M.Close();
         public int SetCommentTextAndFields(string comment, string author, string department, string project, string subject, Field[] additionalCommentFields, int mergeFlags) => (int)(M.SetCommentTextAndFields(comment, author, department, project, subject, additionalCommentFields, mergeFlags));
     }
 
@@ -266,6 +267,7 @@ namespace MDF4Lib
         public string GetLanguage<E>(ref E errorCode) where E : struct => M.Language;
         public ICreatorInfo* GetCreatorInfo<E>(ref E errorCode, ulong historyIndex) where E : struct => Native.New<ICreatorInfo>(M.Creator);
         public Field ToStruct<E>(ref E errorCode) where E : struct => M;
+        public ICommentNode* GetParentNode<E>(ref E errorCode) where E : struct => Native.New<ICommentNode>(M.Parent);
     }
 
     /// <summary>

@@ -8,14 +8,14 @@ using System.Text;
 namespace MDF4Lib
 {
     [Serializable]
-    public unsafe partial class FileModel : Counted
+    public unsafe partial class FileModel
     {
         internal static readonly string[] StandardNames = { "author", "department", "project", "subject" };
 
         public string Path;
         public ushort Version;
         public string ProgramId;
-        [NonSerialized] public bool Writable;
+        [NonSerialized] public bool Writable, Closed;
         public bool Unfinalized;
         public CommentModel Comment = new CommentModel { ParentType = 1 };
         public List<CreatorInfoModel> History = new List<CreatorInfoModel>();
@@ -45,7 +45,8 @@ namespace MDF4Lib
             var given = new[] { author, department, project, subject }
                 .Select((value, i) => value == null ? null : new Field { Name = StandardNames[i], Values = new[] { value } })
                 .Where(f => f != null).Concat(additional ?? new Field[0]);
-            Comment.Merge(given, replace);
+            // The fields written now come from this tool, the latest file history entry.
+            Comment.Merge(given.Select(f => { f.Creator = History.LastOrDefault(); return f; }), replace);
             return 0;
         }
 
@@ -70,8 +71,12 @@ namespace MDF4Lib
             return unit;
         }
 
-        protected override void LastReleased()
+        /// <summary>
+        /// Closing a file opened for writing completes it on disk.
+        /// </summary>
+        internal void Close()
         {
+            Closed = true;
             if (Writable)
             {
                 Storage.Save(this);

@@ -101,6 +101,10 @@ namespace MDF4Lib
             if (file != null)
             {
                 file.Writable = mode == 2;
+                if (file.Writable)
+                {
+                    file.History.Add(CreatorInfoModel.Create(file.ProgramId, "opened for writing"));
+                }
                 Log(0, "Opened '" + path + "'.");
             }
             return file;

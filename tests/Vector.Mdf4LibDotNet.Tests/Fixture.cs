@@ -51,3 +51,22 @@ namespace Vector.Mdf4LibDotNet.Tests
         }
     }
 }
+
+namespace Vector.Mdf4LibDotNet.Tests
+{
+    public class Progress : IProgressCallback, IValidateFileCallback
+    {
+        public readonly System.Collections.Generic.List<string> Calls = new System.Collections.Generic.List<string>();
+        public bool Cancel;
+
+        public void OnInitialize(string message) => Calls.Add("init");
+        public void OnFinish(ErrorCode result, string message) => Calls.Add("finish " + result);
+        public bool OnProgress(byte percentage) => true;
+        public bool OnCheckCancel() => Cancel;
+        public void OnError(string message, string nodeName, string propertyName, MessageTypeValidateCallback messageType) => Calls.Add("error " + nodeName + ": " + message);
+        public void OnWarning(string message, string nodeName, string propertyName, MessageTypeValidateCallback messageType) => Calls.Add("warning " + nodeName + ": " + message);
+        public void Dispose()
+        {
+        }
+    }
+}
