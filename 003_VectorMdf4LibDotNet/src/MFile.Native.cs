@@ -388,7 +388,8 @@ namespace Vector.Mdf4LibDotNet
         }
 
         /// <summary>
-        /// Frees the file's log sinks and releases the native file, which completes it on disk.
+        /// Frees the file's log sinks, closes the native file, which completes it on disk, and
+        /// releases it.
         /// </summary>
         private unsafe void ReleaseLog()
         {

@@ -5,6 +5,15 @@ namespace RENDANOR.LTT.Model.EF
     /// </summary>
     public class DUT
     {
-        public string Name { get; set; } = string.Empty;
+        private string _name = string.Empty;
+
+        /// <summary>
+        /// Never null: null is stored as an empty string.
+        /// </summary>
+        public string Name
+        {
+            get => _name;
+            set => _name = value ?? string.Empty;
+        }
     }
 }
