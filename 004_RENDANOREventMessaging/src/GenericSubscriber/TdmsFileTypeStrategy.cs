@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics.CodeAnalysis;
 using System.Text;
 
 namespace RENDANOR.EventMessaging.GenericSubscriber
@@ -9,11 +10,12 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
     /// Sends every call through a SlowFileIoProxy that wraps a TdmsFileWriterAdapter. An optional
     /// converter can reshape a message before it is written.
     /// </summary>
+    [ExcludeFromCodeCoverage]
     public class TdmsFileTypeStrategy : IFileTypeStrategy
     {
 
         private volatile SlowFileIoProxy tdmsFileHandler;
-        private ITdmsConverter converter;
+        private readonly ITdmsConverter converter;
 
         public TdmsFileTypeStrategy(ISubscription SubscriptionDetails, TdmsFileDescription tdmsFileDescription)
         {
