@@ -18,7 +18,7 @@ $SUDO mariadb -e "CREATE USER IF NOT EXISTS 'ltt'@'localhost' IDENTIFIED BY 'ltt
 export MONO_IOMAP=all
 # Without a sound card, sounds go to ALSA's null device (the scanner dialog plays an alarm).
 [ -d /proc/asound/card0 ] || export ALSA_CONFIG_PATH="$PWD/tests/asound.conf"
-xvfb-run -a dotnet test RENDANOR.sln 2>&1 | tee test.log
+xvfb-run -a dotnet test RENDANOR.sln -m:1 2>&1 | tee test.log
 status=${PIPESTATUS[0]}
 awk '/^(Passed|Failed)!/ { for (i = 1; i <= NF; i++) { if ($i == "Failed:") f += $(i+1); if ($i == "Passed:") p += $(i+1) } }
      END { printf "%d passed, %d failed\n", p, f }' test.log
