@@ -39,14 +39,16 @@ namespace RENDANOR.Tests
         /// </summary>
         private static string Run(Form form, Action<Form> whenShown = null)
         {
-            string output = null;
+            string output = null, closing = null;
             form.Shown += (s, e) => form.BeginInvoke((Action)(() => { whenShown?.Invoke(form); output = form.Controls["txtOutput"].Text; }));
+            // A form that closes itself may do so before it has been shown.
+            form.FormClosing += (s, e) => closing = form.Controls["txtOutput"].Text;
             var guard = new System.Windows.Forms.Timer { Interval = 20000 };
             guard.Tick += (s, e) => { guard.Stop(); Application.ExitThread(); throw new TimeoutException("the form did not exit"); };
             guard.Start();
             Application.Run(form);
             guard.Dispose();
-            return output ?? form.Controls["txtOutput"].Text;
+            return output ?? closing;
         }
 
         private static void Click(Form form, string button) => ((Button)form.Controls[button]).PerformClick();
