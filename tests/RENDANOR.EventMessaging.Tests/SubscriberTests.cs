@@ -18,6 +18,7 @@ namespace RENDANOR.EventMessaging.Tests
         {
             var aggregator = new EventAggregator();
             var memory = new EventMemory(aggregator, 2);
+            memory.Subscribe<GenericCanMessage>(Can1);
             memory.Subscribe<EventAggregatorMessage>(Can1);
             Assert.Null(memory.GetMessagesAndClearMemory<GenericCanMessage>());
             for (uint id = 1; id <= 3; id++)

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -5,7 +6,8 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
 {
     /// <summary>
     /// Keeps the latest subscribed messages, at most memoryDepth of them (the oldest go first),
-    /// until they are fetched.
+    /// until they are fetched. It holds one subscription at a time, so a message that is of
+    /// both the old and the new type is kept once.
     /// </summary>
     public class EventMemory : IGenericSubscriber
     {
@@ -14,6 +16,7 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
         private readonly BasicSubscriber subscriber = new BasicSubscriber();
         private readonly Queue<EventAggregatorMessage> memory = new Queue<EventAggregatorMessage>();
         private readonly object locker = new object();
+        private Action unsubscribe;
 
         public ISubscription SubscriptionDetails { get; private set; }
 
@@ -25,13 +28,16 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
 
         public void Subscribe<T>(ISubscription SubscriptionDetails)
         {
+            unsubscribe?.Invoke();
             this.SubscriptionDetails = SubscriptionDetails;
             subscriber.SubscribeMessages<T>(eventAggregator, ReceiveMessage, SubscriptionDetails);
+            unsubscribe = subscriber.UnsubscribeMessages<T>;
         }
 
         public void Unsubscribe<T>()
         {
-            subscriber.UnsubscribeMessages<T>();
+            unsubscribe?.Invoke();
+            unsubscribe = null;
         }
 
         private void ReceiveMessage<T>(T Message)
