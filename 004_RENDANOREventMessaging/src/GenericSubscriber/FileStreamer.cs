@@ -5,8 +5,6 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
     /// <summary>
     /// Connects an event aggregator subscription to a file strategy: subscribing opens a file,
     /// unsubscribing closes it.
-    /// Ties an event bus subscription to a file strategy: subscribing opens a file and
-    /// unsubscribing closes it.
     /// </summary>
     public class FileStreamer : IGenericSubscriber
     {
@@ -37,7 +35,6 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
 
         public void ReceiveMessage<T>(T Message)
         {
-            // Non-message types turn into null under the cast and are then ignored by the writer.
             // A message that is not an EventAggregatorMessage reaches the writer as null, which
             // drops it.
             if (Message != null)

@@ -191,7 +191,6 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
 
     /// <summary>
     /// The group and channel that a subscribed source is written into.
-    /// Describes the destination of a subscribed message
     /// </summary>
     public class TdmsFileDestination
     {

@@ -5,10 +5,9 @@ using System.Text;
 namespace RENDANOR.EventMessaging.GenericSubscriber
 {
     /// <summary>
-    /// Accepts only AnalogChannelSubscription and puts the writer behind SlowFileIoProxy; an
-    /// optional converter transforms each message before it is written.
-    /// Sends every call through a SlowFileIoProxy that wraps a TdmsFileWriterAdapter. An optional
-    /// converter can reshape a message before it is written.
+    /// Accepts only AnalogChannelSubscription and sends every call through a SlowFileIoProxy that
+    /// wraps a TdmsFileWriterAdapter; an optional converter transforms each message before it is
+    /// written.
     /// </summary>
     [ExcludeFromCodeCoverage]
     public class TdmsFileTypeStrategy : IFileTypeStrategy

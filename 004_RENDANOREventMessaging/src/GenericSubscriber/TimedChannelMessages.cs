@@ -39,9 +39,8 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
     }
 
     /// <summary>
-    /// One timestamp and the values that belong to it, keyed by channel name within the group.
-    /// Pairs one timestamp with the channel values sampled at that moment. A list allows duplicate
-    /// channel names.
+    /// One timestamp and the values sampled at that moment, keyed by channel name within the
+    /// group. A list allows duplicate channel names.
     /// </summary>
     public class TimedChannelPoint
     {

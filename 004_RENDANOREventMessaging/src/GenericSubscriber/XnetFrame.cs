@@ -15,7 +15,6 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
         /// <summary>
         /// Parameterless constructor and public setters are what XmlSerializer needs to rebuild
         /// frames.
-        /// A parameterless constructor and public setters let XmlSerializer rebuild frames.
         /// </summary>
         public XnetFrame()
         { }
@@ -56,8 +55,6 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
         }
 
     /// <summary>
-    /// First() throws when no signal has this name. When several share the name, the first one
-    /// is returned.
     /// Throws InvalidOperationException when no signal has that name and returns the first match
     /// among duplicates.
     /// </summary>

@@ -22,7 +22,6 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
         }
         public List<XnetFrame> GetList()
         {
-            // Returns the internal list itself, so the caller's changes affect this object.
             return xnetFrames;
         }
     }

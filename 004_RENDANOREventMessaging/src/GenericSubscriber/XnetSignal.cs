@@ -22,7 +22,6 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
         }
         public List<XnetSignal> GetList()
         {
-            // Returns the internal list itself, not a copy.
             return xnetSignals;
         }
     }
@@ -39,7 +38,6 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
         {
 
             var serializer = new XmlSerializer(typeof(List<XnetFrame>));
-            // StreamWriter overwrites an existing file.
             using (TextWriter writer = new StreamWriter(filename))
             {
                 serializer.Serialize(writer, frames);
@@ -53,7 +51,6 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
         public static List<XnetFrame> DeserializeFromXml(string filename)
         {
             var serializer = new XmlSerializer(typeof(List<XnetFrame>));
-            // DTDs are refused and no external resources are resolved while reading the file.
             var settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
             using (TextReader reader = new StreamReader(filename))
             using (XmlReader xmlReader = XmlReader.Create(reader, settings))
@@ -69,8 +66,8 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
     public class XnetSignal
     {
         /// <summary>
-        /// Needed by XmlSerializer to create signals while deserializing.
-        /// Public setters and the parameterless constructor are required for XML round-tripping.
+        /// The parameterless constructor and the public setters are needed by XmlSerializer to
+        /// create signals while deserializing.
         /// </summary>
         public XnetSignal()
         {
