@@ -15,7 +15,13 @@ namespace RENDANOR.Examples
             using (IFileManager manager = library.GetFileManager())
             {
                 ErrorCode errorCode = ErrorCode.eSuccess;
-                using (IFile file = manager.CreateFile(path, 410, ref errorCode, 0u, true, "RENDANOR.Examples"))
+                IFile created = manager.CreateFile(path, 410, ref errorCode, 0u, true, "RENDANOR.Examples");
+                if (created == null)
+                {
+                    Console.WriteLine("not created: " + path + " (" + errorCode + ")");
+                    return;
+                }
+                using (IFile file = created)
                 using (IFactory factory = file.GetFactory())
                 {
                     IChannelGroup group = file.CreateChannelGroup("Supply", null, factory.CreateComment("example"));

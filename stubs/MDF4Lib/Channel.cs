@@ -79,6 +79,10 @@ namespace MDF4Lib
 
         internal int ConvertToArray(ushort dimCount, ulong[] dimSizes, int arrayType, int properties)
         {
+            if (!Group.File.Writable)
+            {
+                return (int)Err.eNoWriteAccess;
+            }
             if (dimCount == 0 || dimSizes == null || dimSizes.Length < dimCount || dimSizes.Take(dimCount).Any(s => s == 0))
             {
                 return (int)Err.eInvalidArgument;

@@ -221,7 +221,7 @@ namespace MDF4Lib
             Group.File.Unfinalized = true;
             if (flushInterval > 0 && Group.Records.Count % flushInterval == 0)
             {
-                Storage.Save(Group.File, true);
+                return (int)Storage.Save(Group.File, true);
             }
             return 0;
         }
@@ -298,7 +298,7 @@ namespace MDF4Lib
             {
                 return (int)Err.eNoMoreRecords;
             }
-            current = timeline.Last(t => t <= current + intervalNs);
+            current = timeline.First(t => t >= current + intervalNs);
             return 0;
         }
 

@@ -15,18 +15,27 @@ namespace MDF4Lib
         private static readonly byte[] Header = Encoding.ASCII.GetBytes("MDF4Lib stand-in file (not ASAM MDF4)\n");
 
         /// <summary>
-        /// Writes the file; unfinished marks a file written while still open.
+        /// Writes the file; unfinished marks a file written while still open. A path that cannot be
+        /// written answers eNoWriteAccess.
         /// </summary>
-        internal static void Save(FileModel file, bool unfinished = false)
+        internal static Err Save(FileModel file, bool unfinished = false)
         {
             lock (file)
             {
                 file.Unfinalized = unfinished;
-                using (var stream = new FileStream(file.Path, FileMode.Create, FileAccess.Write, FileShare.Read))
+                try
                 {
-                    stream.Write(Header, 0, Header.Length);
-                    new BinaryFormatter().Serialize(stream, file);
+                    using (var stream = new FileStream(file.Path, FileMode.Create, FileAccess.Write, FileShare.Read))
+                    {
+                        stream.Write(Header, 0, Header.Length);
+                        new BinaryFormatter().Serialize(stream, file);
+                    }
                 }
+                catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+                {
+                    return Err.eNoWriteAccess;
+                }
+                return Err.eSuccess;
             }
         }
 
@@ -39,9 +48,17 @@ namespace MDF4Lib
                 {
                     return null;
                 }
-                var file = (FileModel)new BinaryFormatter().Deserialize(stream);
-                file.Path = path;
-                return file;
+                try
+                {
+                    var file = (FileModel)new BinaryFormatter().Deserialize(stream);
+                    file.Path = path;
+                    return file;
+                }
+                catch (Exception)
+                {
+                    // A truncated or damaged file fails in many ways while it is read back.
+                    return null;
+                }
             }
         }
     }
@@ -90,7 +107,12 @@ namespace MDF4Lib
             }
             var file = new FileModel { Path = Path.GetFullPath(path), Version = version, ProgramId = programId ?? "MDF4Lib", Writable = true };
             file.History.Add(CreatorInfoModel.Create(file.ProgramId, "created"));
-            Storage.Save(file, true);
+            Err saved = Storage.Save(file, true);
+            if (saved != Err.eSuccess)
+            {
+                Log(2, "Cannot write '" + file.Path + "'.");
+                return Native.Fail<FileModel, E>(ref errorCode, saved);
+            }
             Log(0, "Created '" + file.Path + "'.");
             return file;
         }
@@ -156,7 +178,11 @@ namespace MDF4Lib
             if ((flags & 8) == 0)
             {
                 file.Path = inPlace ? source : destination;
-                Storage.Save(file, file.Unfinalized);
+                Err saved = Storage.Save(file, file.Unfinalized);
+                if (saved != Err.eSuccess)
+                {
+                    return progress.Finish(saved, "Cannot write " + file.Path + ".");
+                }
             }
             progress.Step(100);
             Log(0, job + " '" + source + "' done.");

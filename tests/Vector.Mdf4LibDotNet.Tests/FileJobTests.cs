@@ -64,6 +64,36 @@ namespace Vector.Mdf4LibDotNet.Tests
         }
 
         [Fact]
+        public void SteppingByTimeShorterThanTheRecordGapEndsAtTheEndOfTheFile()
+        {
+            using (var mdf = new Mdf())
+            using (IFile file = mdf.Create("step.mf4"))
+            {
+                IGroupDataPointer pointer = file.CreateGroupDataPointer();
+                pointer.AddChannelGroup(Group(file, "G", new[] { 0.0, 0.5, 1.0, 1.5 }));
+                Assert.Equal(ErrorCode.eSuccess, pointer.SeekFirst());
+                var times = new System.Collections.Generic.List<double> { pointer.GetTimeSec() };
+                while (pointer.IncTimeSec(0.2) == ErrorCode.eSuccess && times.Count < 10)
+                {
+                    times.Add(pointer.GetTimeSec());
+                }
+                Assert.Equal(new[] { 0.0, 0.5, 1.0, 1.5 }, times);
+            }
+        }
+
+        [Fact]
+        public void CreatingAFileInAMissingFolderAnswersAnErrorCode()
+        {
+            using (var mdf = new Mdf())
+            {
+                ErrorCode errorCode = ErrorCode.eSuccess;
+                IFile file = mdf.Manager.CreateFile(mdf["missing/x.mf4"], 410, ref errorCode, 0u, true, "tests");
+                Assert.Null(file);
+                Assert.Equal(ErrorCode.eNoWriteAccess, errorCode);
+            }
+        }
+
+        [Fact]
         public void EstimatedFileSizeGrowsWithTheRecords()
         {
             using (var mdf = new Mdf())
