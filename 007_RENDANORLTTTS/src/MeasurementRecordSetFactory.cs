@@ -94,7 +94,7 @@ namespace RENDANOR.LTT.TS
             record.Columns.Add(new KeyValuePair<string, object>("HighLimit", result.HighLimit));
             record.Columns.Add(new KeyValuePair<string, object>("Comparator", result.Comparator));
             record.Columns.Add(new KeyValuePair<string, object>("ErrorNumber", result.ErrorNumber));
-            record.Columns.AddRange(dynamicColumns);
+            record.DynamicColumns.AddRange(dynamicColumns);
             return record;
         }
     }

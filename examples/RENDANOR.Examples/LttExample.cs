@@ -38,6 +38,8 @@ namespace RENDANOR.Examples
             foreach (double voltage in new[] { 12.1, 15.8 })
             {
                 SequenceContextNode context = LimitStep(voltage);
+                // Each step has its own dynamic columns (step properties named dynCol_...).
+                ((StepNode)context.Step).Set(voltage < 14 ? "dynCol_Ambient" : "dynCol_Speed", voltage < 14 ? 21.5 : 1500.0);
                 processor.EvaluateLttStepStatus(context);
                 Console.WriteLine($"SupplyVoltage {voltage} V within 11..14 V: {context.Step.ResultStatus}");
                 processor.ProcessResultIgnoreConfig(context, context.Step);

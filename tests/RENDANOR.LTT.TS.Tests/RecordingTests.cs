@@ -64,6 +64,8 @@ namespace RENDANOR.LTT.TS.Tests
             processor.ProcessResult(voltage, voltage.Step);
             processor.ProcessResult(voltage, voltage.Step);
             SequenceContextNode temperature = Evaluated("Temperature", 45);
+            temperature.Set("Step.dynCol_Speed", 1500.0);
+            temperature.Set("Step.dynCol_Ambient", 21.5);
             processor.ProcessResult(temperature, temperature.Step);
             SequenceContextNode unconfigured = Evaluated("Pressure", 2);
             processor.ProcessResult(unconfigured, unconfigured.Step);
@@ -95,7 +97,11 @@ namespace RENDANOR.LTT.TS.Tests
             string[] csv = File.ReadAllLines(Path.Combine(folder, "DataLogs", "P1", "O1", "Pump_D1.csv"));
             Assert.Equal(5, csv.Length);
             Assert.StartsWith("Time;MeasurementID;Measurement;Value;Text;Status;Index;", csv[0]);
-            Assert.EndsWith(";Gear", csv[0]);
+            // Steps with other dynamic columns keep every field under its header.
+            Assert.EndsWith(";ErrorNumber;DynamicColumns", csv[0]);
+            Assert.All(csv, line => Assert.Equal(csv[0].Split(';').Length, line.Split(';').Length));
+            Assert.EndsWith(";Gear=3", csv[1]);
+            Assert.EndsWith(";Speed=1500|Ambient=21,5", csv[2]);
             Assert.Contains(";1;SupplyVoltage;12,5;;Passed;3;", csv[1]);
             Assert.Contains(";2;Temperature;45;;Failed;", csv[2]);
             Assert.Contains(";1;SupplyVoltage;13,5;", csv[3]);

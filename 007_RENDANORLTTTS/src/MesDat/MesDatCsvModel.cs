@@ -10,8 +10,9 @@ namespace RENDANOR.LTT.MesDat
     /// <summary>
     /// One CSV file per test container, at &lt;location&gt;/&lt;ProjectID&gt;/&lt;TestOrderID&gt;/
     /// &lt;DutType&gt;_&lt;DutName&gt;.csv: a header line, written once, then a line per record.
-    /// Numbers use the decimal separator; fields are separated by ';' (',' when the decimal
-    /// separator is ';').
+    /// The step's dynamic columns, which differ between steps, share the last field as
+    /// name=value pairs separated by '|'. Numbers use the decimal separator; fields are
+    /// separated by ';' (',' when the decimal separator is ';').
     /// </summary>
     public class MesDatCsvModel : IMesDatModel
     {
@@ -48,9 +49,10 @@ namespace RENDANOR.LTT.MesDat
             var text = new StringBuilder();
             if (!File.Exists(path) || new FileInfo(path).Length == 0)
             {
-                text.AppendLine(Line(new object[] { "Time", "MeasurementID", "Measurement", "Value", "Text", "Status" }.Concat(record.Columns.Select(c => c.Key))));
+                text.AppendLine(Line(new object[] { "Time", "MeasurementID", "Measurement", "Value", "Text", "Status" }.Concat(record.Columns.Select(c => c.Key)).Concat(new[] { "DynamicColumns" })));
             }
-            text.AppendLine(Line(new object[] { record.Time, record.MeasurementID, record.MeasurementName, record.Value, record.Text, record.Status }.Concat(record.Columns.Select(c => c.Value))));
+            text.AppendLine(Line(new object[] { record.Time, record.MeasurementID, record.MeasurementName, record.Value, record.Text, record.Status }.Concat(record.Columns.Select(c => c.Value))
+                .Concat(new[] { string.Join("|", record.DynamicColumns.Select(c => c.Key + "=" + Text(c.Value))) })));
             File.AppendAllText(path, text.ToString());
         }
 
@@ -61,20 +63,21 @@ namespace RENDANOR.LTT.MesDat
 
         private string Format(object value)
         {
-            string text;
+            string text = Text(value);
+            return text.Contains(FieldSeparator) || text.Contains("\"") ? "\"" + text.Replace("\"", "\"\"") + "\"" : text;
+        }
+
+        private string Text(object value)
+        {
             if (value is DateTime time)
             {
-                text = time.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
+                return time.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
             }
-            else if (value is double || value is float)
+            if (value is double || value is float)
             {
-                text = Convert.ToDouble(value).ToString("R", CultureInfo.InvariantCulture).Replace(".", DecimalSeparator);
+                return Convert.ToDouble(value).ToString("R", CultureInfo.InvariantCulture).Replace(".", DecimalSeparator);
             }
-            else
-            {
-                text = Convert.ToString(value, CultureInfo.InvariantCulture) ?? "";
-            }
-            return text.Contains(FieldSeparator) || text.Contains("\"") ? "\"" + text.Replace("\"", "\"\"") + "\"" : text;
+            return Convert.ToString(value, CultureInfo.InvariantCulture) ?? "";
         }
 
         public void Dispose()

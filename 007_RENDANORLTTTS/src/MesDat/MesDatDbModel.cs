@@ -44,7 +44,7 @@ namespace RENDANOR.LTT.MesDat
 
         public void WriteMeasurement(TestContainerSpec spec, MeasurementRecordSet record)
         {
-            string columns = string.Join("\n", record.Columns.Select(c => c.Key + "=" + Format(c.Value)));
+            string columns = string.Join("\n", record.Columns.Concat(record.DynamicColumns).Select(c => c.Key + "=" + Format(c.Value)));
             Execute("INSERT INTO measurement (container_id, measurement_id, name, time, value, text, status, columns) VALUES (@container, @id, @name, @time, @value, @text, @status, @columns)",
                 ("@container", ContainerId(spec)), ("@id", record.MeasurementID), ("@name", record.MeasurementName), ("@time", record.Time),
                 ("@value", record.Value), ("@text", record.Text), ("@status", record.Status), ("@columns", columns));

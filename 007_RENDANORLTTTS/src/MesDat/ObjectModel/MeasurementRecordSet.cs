@@ -5,7 +5,8 @@ namespace RENDANOR.LTT.MesDat.ObjectModel
 {
     /// <summary>
     /// One recorded result: when, which measurement, its value (a number or a text) and status,
-    /// and the further columns (station values, step values, dynamic step columns) by name.
+    /// the further columns that every record has (station values, step values) and the step's
+    /// dynamic columns, by name.
     /// </summary>
     public class MeasurementRecordSet
     {
@@ -16,5 +17,6 @@ namespace RENDANOR.LTT.MesDat.ObjectModel
         public string Text { get; set; }
         public string Status { get; set; }
         public List<KeyValuePair<string, object>> Columns { get; } = new List<KeyValuePair<string, object>>();
+        public List<KeyValuePair<string, object>> DynamicColumns { get; } = new List<KeyValuePair<string, object>>();
     }
 }
