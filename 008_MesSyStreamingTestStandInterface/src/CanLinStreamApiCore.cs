@@ -16,6 +16,8 @@ namespace MesSyStreaming.TestStandInterface
     {
         private System.Threading.Timer tickTimer;
 
+        private static readonly NLog.Logger Logger = NLog.LogManager.GetCurrentClassLogger();
+
 
         private readonly EventAggregator eventAggregator = EventAggregatorSingleton.Instance;
 
@@ -30,7 +32,8 @@ namespace MesSyStreaming.TestStandInterface
         /// <summary>
         /// The first core serves the station panel over its pipe, once per process: a connected
         /// panel gets the CAN/LIN messages of its subscription. The timer is re-armed after each
-        /// poll, because a poll waits for the panel's next request.
+        /// poll, because a poll waits for the panel's next request; a failing poll (a panel's
+        /// device that cannot be connected, say) is logged, and the host goes on.
         /// </summary>
         public CanLinStreamApiCore()
         {
@@ -41,7 +44,12 @@ namespace MesSyStreaming.TestStandInterface
             }
             stationPanelServer.ConnectedEvent += StationPanelClientConnected;
             stationPanelServer.DisconnectedEvent += StationPanelClientDisconnected;
-            tickTimer = new Timer(state => { stationPanelServer.ProvideMessages<MesSyCanLinMessage, MesSyCanLinSubscriptionDetails>(); tickTimer?.Change(100, Timeout.Infinite); }, null, 100, Timeout.Infinite);
+            tickTimer = new Timer(state =>
+            {
+                try { stationPanelServer.ProvideMessages<MesSyCanLinMessage, MesSyCanLinSubscriptionDetails>(); }
+                catch (Exception e) { Logger.Error(e, "Station panel request failed."); }
+                tickTimer?.Change(100, Timeout.Infinite);
+            }, null, 100, Timeout.Infinite);
         }
 
         /// <summary>

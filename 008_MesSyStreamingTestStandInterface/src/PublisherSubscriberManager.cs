@@ -67,8 +67,9 @@ namespace MesSyStreaming.TestStandInterface
                         bool success = publisherDict.AddEntry(Key, publisher);
 
                         // Connect runs inside the lock; a slow connect blocks other publisher
-                        // changes.
-                        if (success) { publisher.Connect(); }
+                        // changes. A publisher that cannot connect is not kept, so a later
+                        // subscription to its device adds a new one.
+                        if (success) { try { publisher.Connect(); } catch { publisherDict.Remove(Key); throw; } }
 
                         if (!success) { throw new Exception("Could not add Publisher"); }
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using MesSyStationPanel;
 using Newtonsoft.Json.Linq;
 using RENDANOR.EventMessaging.GenericSubscriber;
@@ -25,6 +26,29 @@ namespace MesSyStreaming.TestStandInterface.Tests
             StationPanelClient.Disconnect();
             Folder.Wait(500);
             Assert.False(PublisherSubscriberManagerSingleton.Instance.GetSubscriber("StationPanelStream", out _));
+        }
+
+        [Fact]
+        public void AFailingPanelRequestLeavesTheHostRecordingAndServingTheNextPanel()
+        {
+            using (var folder = new Folder())
+            {
+                CanLinStreamApi.StartStreaming("host", new MesSyCanLinSubscriptionDetails("127.0.0.1", Devices.CanLinPort, 0, 0, "CAN"), null, new AsciiFileProperties(folder["host.asc"], 1, 0));
+                // Nothing listens on this port: the panel's publisher cannot connect.
+                Assert.True(StationPanelClient.TryToConnect("panel", new[] { "127.0.0.2" }, new[] { Devices.CanLinPort + 1 }, new[] { 0 }, new[] { 1 }, new[] { "CAN" }));
+                Folder.Wait(500);
+                StationPanelClient.GetMessages(out _);
+                StationPanelClient.Disconnect();
+                long recorded = new FileInfo(folder["host.asc"]).Length;
+
+                Assert.True(StationPanelClient.TryToConnect("panel", new[] { "127.0.0.2" }, new[] { Devices.CanLinPort }, new[] { 0 }, new[] { 1 }, new[] { "CAN" }));
+                Folder.Wait(1000);
+                Assert.True(StationPanelClient.GetMessages(out string messages));
+                Assert.Equal("127.0.0.2", (string)JArray.Parse(messages)[0]["publicationDetails"]["IpAddress"]);
+                StationPanelClient.Disconnect();
+                Assert.True(new FileInfo(folder["host.asc"]).Length > recorded);
+                Assert.True(CommonApi.StopStreaming("host", 0));
+            }
         }
 
         [Fact]
