@@ -4,8 +4,9 @@ using System.Collections.Generic;
 namespace RENDANOR.EventMessaging.GenericSubscriber
 {
     /// <summary>
-    /// Holds one timestamp and a value per named channel, all in a single group. Published on
-    /// its own, it writes itself; inside TimedChannelMessages the adapter writes its points.
+    /// Points for one channel group, each a timestamp and a value per named channel;
+    /// TimingChannelName receives the timestamps. Published on its own, it writes itself; inside
+    /// TimedChannelMessages the adapter writes its points.
     /// </summary>
     public partial class TimedChannelMessage : EventAggregatorMessage, ISupportTdms
     {

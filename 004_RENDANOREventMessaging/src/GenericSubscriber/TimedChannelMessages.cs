@@ -21,9 +21,6 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
         }
     }
 
-    /// <summary>
-    /// Points for one channel group; TimingChannelName receives the timestamps.
-    /// </summary>
     public partial class TimedChannelMessage
     {
         public string ChannelGroup { get; }
