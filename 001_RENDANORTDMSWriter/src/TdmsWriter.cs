@@ -347,12 +347,11 @@ namespace RENDANOR.TDMS.Writer
             // many entries as dateTimes.
             WaveformTiming waveformTiming = WaveformTiming.CreateWithIrregularInterval(dateTimes);
 
-            // The waveform starts with zero samples and grows through Append.
-            AnalogWaveform<DateTime> waveform = new AnalogWaveform<DateTime>(0)
-            {
-                Timing = waveformTiming
-            };
+            // The waveform starts with zero samples and grows through Append; the timing is set
+            // once it holds as many samples as the timing has entries.
+            AnalogWaveform<DateTime> waveform = new AnalogWaveform<DateTime>(0);
             waveform.Append(dateTimes);
+            waveform.Timing = waveformTiming;
 
             return waveform;
         }

@@ -14,7 +14,21 @@ namespace NationalInstruments
             Samples = new List<T>(sampleCount);
         }
 
-        public WaveformTiming Timing { get; set; }
+        private WaveformTiming timing;
+
+        /// <summary>Irregular timing needs one time stamp per sample.</summary>
+        public WaveformTiming Timing
+        {
+            get => timing;
+            set
+            {
+                if (value != null && value.TimeStamps.Length != SampleCount)
+                {
+                    throw new ArgumentException("The number of time stamps does not match the number of samples.");
+                }
+                timing = value;
+            }
+        }
 
         public WaveformScaleMode ScaleMode { get; set; } = WaveformScaleMode.None;
 

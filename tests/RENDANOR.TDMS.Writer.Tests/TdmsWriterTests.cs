@@ -99,12 +99,16 @@ namespace RENDANOR.TDMS.Writer.Tests
             });
             AnalogWaveform<double> wave = writer.GetAnalogWaveformWithScaling<double>("h", "c", new[] { 6.0 });
             writer.AppendAnalogWaveforms("h", new[] { "c" }, new[] { wave });
+            writer.CreateTimestampChannel("h", "t");
+            var time = new DateTime(2024, 5, 6, 7, 8, 9, DateTimeKind.Utc);
+            writer.AppendAnalogWaveforms("h", new[] { "t" }, new[] { writer.GetTimestampWaveform(new[] { time, time.AddSeconds(1) }) });
             writer.CloseFile();
 
             var file = new TdmsReader(Path.Combine(folder, "wave.tdms"));
             Assert.Equal(new object[] { 30.0, 40.0 }, file.Values("g", "a"));
             Assert.Equal(new object[] { (short)1, (short)2 }, file.Values("g", "b"));
             Assert.Equal(new object[] { 5.0, 6.0 }, file.Values("h", "c"));
+            Assert.Equal(new object[] { time, time.AddSeconds(1) }, file.Values("h", "t"));
         }
 
         [Fact]
