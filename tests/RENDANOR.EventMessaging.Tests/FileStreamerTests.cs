@@ -20,7 +20,9 @@ namespace RENDANOR.EventMessaging.Tests
             {
                 var aggregator = new EventAggregator();
                 var subscription = new SubscriptionList(new List<string> { "CAN 1", "LIN 1" });
-                var streamer = new FileStreamer(aggregator, new AsciiFileTypeStrategy(null, subscription, folder.File("trace_<date>.asc"), 1000));
+                // A bare file name goes to the working folder.
+                Environment.CurrentDirectory = folder.Path;
+                var streamer = new FileStreamer(aggregator, new AsciiFileTypeStrategy(null, subscription, "trace_<date>.asc", 1000));
                 File.WriteAllText(folder.File("trace_" + DateTime.Now.ToString("yyyyMMdd") + ".asc"), "");
                 streamer.Subscribe<EventAggregatorMessage>(subscription);
                 aggregator.Publish(Can("CAN 1", 0x10A96, 0x6A, 0xFF));
@@ -33,6 +35,7 @@ namespace RENDANOR.EventMessaging.Tests
                     Thread.Sleep(2);
                 }
                 streamer.Unsubscribe<EventAggregatorMessage>();
+                Environment.CurrentDirectory = Path.GetTempPath();
 
                 string[] written = folder.Files("trace_*.asc").OrderBy(f => f.Length).ThenBy(f => f).ToArray();
                 Assert.True(written.Length >= 3, "rotated past the size limit");
@@ -114,11 +117,13 @@ namespace RENDANOR.EventMessaging.Tests
             {
                 var aggregator = new EventAggregator();
                 var subscription = new AnalogChannelSubscription(new List<SubscribedAnalogChannel> { new SubscribedAnalogChannel("10.0.0.1", 5000, 0, new TdmsFileDestination("Analog", "A0")) });
-                var streamer = new FileStreamer(aggregator, new TdmsFileTypeStrategy(subscription, Description(folder.File("roll.tdms"), 0)));
+                Environment.CurrentDirectory = folder.Path;
+                var streamer = new FileStreamer(aggregator, new TdmsFileTypeStrategy(subscription, Description("roll.tdms", 0)));
                 streamer.Subscribe<EventAggregatorMessage>(subscription);
                 aggregator.Publish(new AnalogMessage(new short[] { 1, 0, 0 }, (int)TdmsSupportedDataTypes.Double, new AnalogDevicePublicationDetails("10.0.0.1", 5000, 1, 3)));
                 aggregator.Publish(new AnalogMessage(new short[] { 2, 0, 0 }, (int)TdmsSupportedDataTypes.Double, new AnalogDevicePublicationDetails("10.0.0.1", 5000, 1, 3)));
                 streamer.Unsubscribe<EventAggregatorMessage>();
+                Environment.CurrentDirectory = Path.GetTempPath();
 
                 Assert.Equal(new object[] { 1.0 }, new TdmsReader(folder.File("roll.tdms")).Values("Analog", "A0"));
                 Assert.Equal(new object[] { 2.0 }, new TdmsReader(folder.File("roll(1).tdms")).Values("Analog", "A0"));

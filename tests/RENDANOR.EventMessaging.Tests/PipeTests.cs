@@ -36,10 +36,19 @@ namespace RENDANOR.EventMessaging.Tests
             server.ConnectedEvent += (sender, e) => connects++;
             server.DisconnectedEvent += (sender, e) => disconnects++;
             bool running = true;
-            var poller = new Thread(() => { while (running) { server.ProvideMessages<ValueMessage, SourceSubscription>(); Thread.Sleep(20); } }) { IsBackground = true };
+            Exception failure = null;
+            var poller = new Thread(() => { while (running) { try { server.ProvideMessages<ValueMessage, SourceSubscription>(); } catch (Exception e) { failure = e; } Thread.Sleep(20); } }) { IsBackground = true };
             poller.Start();
             try
             {
+                // A client that closes before it has sent a configuration.
+                var early = new RENDANOR.PipeMessaging.Client.PipeMessagingClient(pipeName);
+                Assert.True(early.TryToConnect());
+                early.WriteMessage(new RENDANOR.PipeMessaging.PipeMessage("CloseConnection", null));
+                Assert.Equal("ACK", early.ReadMessage().MessageText);
+                early.Disconnect();
+                Thread.Sleep(200);
+
                 var client = new ExtAppSubscriberClient(pipeName);
                 Assert.False(client.ConnectedToServer());
                 Assert.True(client.TryToConnect("panel", new SourceSubscription { Source = "A" }));
@@ -70,7 +79,8 @@ namespace RENDANOR.EventMessaging.Tests
                 client.Disconnect();
                 Thread.Sleep(200);
                 Assert.Equal(2, connects);
-                Assert.Equal(2, disconnects);
+                Assert.Equal(3, disconnects);
+                Assert.Null(failure);
             }
             finally
             {

@@ -78,10 +78,12 @@ namespace RENDANOR.EventMessaging.Tests
             Assert.False(Can1.SubscriptionMatches(new PublicationString("can 1")));
             Assert.False(Can1.SubscriptionMatches(new AnalogDevicePublicationDetails("CAN 1", 1, 1, 1)));
 
-            var analog = new AnalogChannelSubscription(new List<SubscribedAnalogChannel> { new SubscribedAnalogChannel("10.0.0.1", 1, 3, null) });
+            var analog = new AnalogChannelSubscription(new List<SubscribedAnalogChannel> { new SubscribedAnalogChannel("10.0.0.1", 1, 3, null), new SubscribedAnalogChannel("10.0.0.2", 1, 4, null) });
             Assert.True(analog.SubscriptionMatches(new AnalogDevicePublicationDetails("10.0.0.1", 99, 1, 129)));
-            Assert.False(analog.SubscriptionMatches(new AnalogDevicePublicationDetails("10.0.0.2", 1, 1, 129)));
+            Assert.False(analog.SubscriptionMatches(new AnalogDevicePublicationDetails("10.0.0.3", 1, 1, 129)));
             Assert.True(analog.SubscriptionMatches(new AnalogChannelPublicationDetails("10.0.0.1", 1, 3)));
+            Assert.True(analog.SubscriptionMatches(new AnalogChannelPublicationDetails("10.0.0.2", 1, 4)));
+            // Channel 4 is subscribed on the other device only.
             Assert.False(analog.SubscriptionMatches(new AnalogChannelPublicationDetails("10.0.0.1", 1, 4)));
             Assert.False(analog.SubscriptionMatches(new PublicationString("10.0.0.1")));
 

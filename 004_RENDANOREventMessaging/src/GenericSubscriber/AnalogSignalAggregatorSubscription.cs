@@ -68,8 +68,9 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
             foreach (SubscribedAnalogChannel subscribedAnalogSource in subscribedSources)
             {
                 // Only called for channel details. With any other type, the cast gives null and
-                // this throws.
-                subscribedChannelFound = subscribedAnalogSource.AnalogChannel == (publicationDetails as AnalogChannelPublicationDetails).AnalogChannel;
+                // this throws. IP address and channel must match on the same entry.
+                subscribedChannelFound = subscribedAnalogSource.IpAddress == (publicationDetails as AnalogChannelPublicationDetails).IpAddress
+                    && subscribedAnalogSource.AnalogChannel == (publicationDetails as AnalogChannelPublicationDetails).AnalogChannel;
                 if (subscribedChannelFound)
                     break;
             }

@@ -143,10 +143,9 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
                 path = path.Replace("<time>", DateTime.Now.ToString("HHmmssfff"));
                 path = path.Replace("<date>", DateTime.Now.ToString("yyyyMMdd"));
 
-                // The test is on the file path, which normally does not exist as a directory.
                 // CreateDirectory on an existing parent does nothing, so this only ensures the
-                // parent exists.
-                if (!Directory.Exists(path))
+                // parent exists; a bare file name has none and goes to the working folder.
+                if (!string.IsNullOrEmpty(Path.GetDirectoryName(path)))
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(path));
                 }
@@ -161,7 +160,7 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
                     // found.
                     while (flag)
                     {
-                        newPath = dir + "\\" + Path.GetFileNameWithoutExtension(path) + "(" + idx.ToString() + ")" + Path.GetExtension(path);
+                        newPath = Path.Combine(dir, Path.GetFileNameWithoutExtension(path) + "(" + idx.ToString() + ")" + Path.GetExtension(path));
                         flag = File.Exists(newPath);
                         idx++;
                     }

@@ -194,7 +194,7 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
                 stateMachine.MoveNext(Command.ConnectionLost);
                 // eventMemory is only assigned once a configuration has arrived, so reaching here
                 // from Configuration before that point finds it unset.
-                eventMemory.Unsubscribe<MessageType>();
+                eventMemory?.Unsubscribe<MessageType>();
                 FireDisconnectedEvent();
             }                
         }

@@ -20,7 +20,7 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
                 int idx = 1;
                 while (flag)
                 {
-                    newPath = dir + "\\" + Path.GetFileNameWithoutExtension(filePath) + "(" + idx.ToString() + ")" + Path.GetExtension(filePath);
+                    newPath = Path.Combine(dir, Path.GetFileNameWithoutExtension(filePath) + "(" + idx.ToString() + ")" + Path.GetExtension(filePath));
                     flag = File.Exists(newPath);
                     idx++;
                 }
@@ -31,9 +31,9 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
 
         public static void CreateDirecotryIfNeccessary(string filePath)
         {
-            // The test is on the file path itself; creating the parent directory when it already
-            // exists does nothing.
-            if (!Directory.Exists(filePath))
+            // Creating the parent directory when it already exists does nothing; a bare file name
+            // has none and goes to the working folder.
+            if (!string.IsNullOrEmpty(Path.GetDirectoryName(filePath)))
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(filePath));
             }

@@ -21,10 +21,9 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
         public void Subscribe<T>(ISubscription SubscriptionDetails)
         {
             this.SubscriptionDetails = SubscriptionDetails;                        
-            subscriber.SubscribeMessages<T>(eventAggregator, ReceiveMessage, SubscriptionDetails);
-            // Opened after subscribing, so a message that arrives in between reaches WriteToFile
-            // before the file is ready.
+            // Opened before subscribing, so the first message finds the file ready.
             fileStreamer.NewFile();
+            subscriber.SubscribeMessages<T>(eventAggregator, ReceiveMessage, SubscriptionDetails);
         }
 
         public void Unsubscribe<T>()

@@ -71,6 +71,7 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
                     // Each NewFile starts a new queue and worker. The new-file command is queued
                     // first so it runs before any write.
                     CommandQueue = new BlockingCollection<ICommand>(new ConcurrentQueue<ICommand>());
+                    MessageCounter = 0;
                     CommandQueue.Add(new NewFileCommand(this.file));
                     CommandClientTask = Task.Run(() => CommandClient());
                 }
