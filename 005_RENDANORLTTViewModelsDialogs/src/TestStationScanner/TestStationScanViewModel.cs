@@ -208,8 +208,11 @@ namespace RENDANOR.LTT.ViewModels.Dialogs.TestStationScanner
         {
             try
             {
-                System.Media.SoundPlayer player = new System.Media.SoundPlayer(Resources.Resources.AlarmSound);
-                player.PlaySync();
+                using (System.IO.UnmanagedMemoryStream sound = Resources.Resources.AlarmSound)
+                using (System.Media.SoundPlayer player = new System.Media.SoundPlayer(sound))
+                {
+                    player.PlaySync();
+                }
             }
             catch (Exception)
             {
