@@ -48,6 +48,7 @@ namespace RENDANOR.LTT.TS
             {
                 model.Dispose();
             }
+            _models.Clear();
         }
 
 		public void EvaluateLttStepStatus(SequenceContext context)
@@ -334,6 +335,8 @@ namespace RENDANOR.LTT.TS
             // Do not process results that are skipped.
             if (step.GetRunModeEx(Type.Missing).Equals("Skip") || step.ResultStatus == "Skipped")
             {
+                ReleaseComObject(context);
+                ReleaseComObject(step);
                 return;
             }
 

@@ -164,6 +164,15 @@ namespace RENDANOR.LTT.TS.Tests
             SequenceContextNode failing = Evaluated("Temperature", 99);
             Assert.ThrowsAny<Exception>(() => processor.ProcessResult(failing, failing.Step));
             Assert.Single(((ThreadNode)failing.Thread).Posted);
+
+            // The next unit after a cleanup is recorded once, to its own outputs.
+            processor.InitializeMeasurementRecording("P1", "O1", "Pump", "D1");
+            processor.CleanupMeasurementRecording();
+            processor.InitializeMeasurementRecording("P1", "O1", "Pump", "D2");
+            SequenceContextNode next = Evaluated("SupplyVoltage", 12);
+            processor.ProcessResult(next, next.Step);
+            processor.CleanupMeasurementRecording();
+            Assert.Equal(2, File.ReadAllLines(Path.Combine(folder, "DataLogs", "P1", "O1", "Pump_D2.csv")).Length);
         }
     }
 }
