@@ -108,10 +108,12 @@ namespace RENDANOR {
 							delegate { SetStatus(TsPostInstallationStatus.TestStandLicenseEvaluate); }
 						);
 					}
-					logger.Info("call " + Application.ExecutablePath + " " + Program.OPT_SET_CFG + " \"" + tsCfgDir + "\"");
+					// Backslashes before the closing quote are doubled, so they do not escape it.
+					string cfgDirArgument = "\"" + System.Text.RegularExpressions.Regex.Replace(tsCfgDir, @"(\\+)$", "$1$1") + "\"";
+					logger.Info("call " + Application.ExecutablePath + " " + Program.OPT_SET_CFG + " " + cfgDirArgument);
 					// The config folder is set by a second instance of this program, and waiting
 					// here keeps that step finished before the toolkit step starts.
-					Process p = Process.Start(Application.ExecutablePath, Program.OPT_SET_CFG + " \"" + tsCfgDir + "\"");
+					Process p = Process.Start(Application.ExecutablePath, Program.OPT_SET_CFG + " " + cfgDirArgument);
 					p.WaitForExit();
 				}
 

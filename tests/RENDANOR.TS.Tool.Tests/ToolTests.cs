@@ -152,6 +152,11 @@ namespace RENDANOR.Tests
             form.ShowDialog();
             Assert.InRange(DateTime.Now - start, TimeSpan.FromSeconds(1.4), TimeSpan.FromSeconds(15));
             Assert.Equal("2019", Installation.GetSelectedVersion());
+
+            // The tool hands a config folder with a trailing backslash to its second instance.
+            string tool = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RENDANOR.TS.Tool.exe");
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "\"" + tool + "\" --new-installation --set-config-dir \"" + state + "\\\\\"") { UseShellExecute = false }).WaitForExit(30000);
+            Assert.Equal(state + "\\", File.ReadAllText(Path.Combine(state, "Versions", "2019", "ConfigDirectory.txt")));
         }
 
         [Fact]
