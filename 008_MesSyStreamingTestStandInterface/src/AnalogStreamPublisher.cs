@@ -80,9 +80,19 @@ namespace MesSyStreaming.TestStandInterface
                 // being lost.
                 tcpClient.ReceiveBufferSize = 33554432; //2^25=33554432=32MB
                 tcpClient.NoDelay = true;
-                if (!tcpClient.ConnectAsync(Server, Port).Wait(ConnectionTimeout))
+                try
                 {
-                    throw new Exception("AnalogStreamPublisher: Failed to connect device.");
+                    if (!tcpClient.ConnectAsync(Server, Port).Wait(ConnectionTimeout))
+                    {
+                        throw new Exception("AnalogStreamPublisher: Failed to connect device.");
+                    }
+                }
+                catch
+                {
+                    // A client that could not connect is closed and not kept.
+                    tcpClient.Close();
+                    tcpClient = null;
+                    throw;
                 }
                 Logger.Info("AnalogStreamPublisher: Device connected.");
                 // When a lot of data has built up, it is drained once in whole datasets before the

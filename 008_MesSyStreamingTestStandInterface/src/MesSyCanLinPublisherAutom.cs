@@ -61,7 +61,9 @@ namespace MesSyStreaming.TestStandInterface
 
                 if (tcpClient != null)
                 {
-                    Publish();
+                    // An exception must not leave the timer callback, or it ends the process.
+                    try { Publish(); }
+                    catch (Exception e) { Logger.Error(e); }
                 }
             }
             // Counted outside the lock so GetPublisherTicks can read it without waiting for a
@@ -75,9 +77,22 @@ namespace MesSyStreaming.TestStandInterface
         {
             lock (lockingObject)
             {
-                if (!tcpClient.ConnectAsync(server, port).Wait(timeout))
+                // After a Disconnect the client is gone: connecting again takes a new one and starts
+                // at a packet header.
+                if (tcpClient == null) { tcpClient = new TcpClient(); }
+                publicationDelayed = false;
+                try
                 {
-                    throw new Exception("MesSyCanLinPublisherAutom: Failed to connect.");
+                    if (!tcpClient.ConnectAsync(server, port).Wait(timeout))
+                    {
+                        throw new Exception("MesSyCanLinPublisherAutom: Failed to connect.");
+                    }
+                }
+                catch
+                {
+                    tcpClient.Close();
+                    tcpClient = null;
+                    throw;
                 }
                 Logger.Info("MesSyCanLinPublisherAutom: Device connected.");
 
@@ -128,17 +143,17 @@ namespace MesSyStreaming.TestStandInterface
         {
             lock (lockingObject)
             {
-                // 11-byte header: 2 size bytes, then three 3-byte fields. Byte 2 is the streaming
-                // source, byte 3 the packet type, and the high nibble of byte 5 the
-                // microcontroller index.
+                // 11-byte header: 2 size bytes, then three 3-byte fields. Byte 2 is the
+                // microcontroller index, byte 3 the packet type, and the high nibble of byte 5 the
+                // streaming source.
                 int headerLength = 2 + 3 + 3 + 3;
                 int lengthOfSize = 2;
 
                 if (tcpClient.Connected)
                 { 
                     // Needs more than headerLength bytes waiting, so a header read is not cut
-                    // short by a partial arrival.
-                    while (tcpClient.Connected && networkStream.DataAvailable && networkStream.CanRead && tcpClient.Available > headerLength)
+                    // short by a partial arrival; a delayed packet waits for its body only.
+                    while (tcpClient.Connected && networkStream.DataAvailable && networkStream.CanRead && tcpClient.Available > (publicationDelayed ? 0 : headerLength))
                     {
                         if (publicationDelayed == false)
                         {
@@ -172,15 +187,15 @@ namespace MesSyStreaming.TestStandInterface
                                 // 128 KiB buffer; the 16-bit size field keeps the body under 64
                                 // KiB.
                                 dataBuffer = new byte[131072];
-                                int streamingSource = header[2];
-                                int microControllerIndex = (header[5] & 0xf0) >> 4;
+                                int microControllerIndex = header[2];
+                                int streamingSource = (header[5] & 0xf0) >> 4;
 
                                 networkStream.Read(dataBuffer, 0, numberOfBytesToRead);
                                 stream.Write(dataBuffer, 0, numberOfBytesToRead);
 
                                 // The published data holds header and body, so the offsets used
                                 // later count from the packet start.
-                                EventAggregatorMessage publisherMsg = new MesSyCanLinMessage(new System.Collections.Generic.List<byte>(stream.ToArray()), new MesSyCanLinPublicationDetails(server, streamingSource, microControllerIndex));
+                                EventAggregatorMessage publisherMsg = new MesSyCanLinMessage(new System.Collections.Generic.List<byte>(stream.ToArray()), new MesSyCanLinPublicationDetails(server, microControllerIndex, streamingSource));
 
                                 PublishMessage(publisherMsg);
                                 Logger.Info("MesSyCanLinPublisherAutom: Published.");
@@ -192,6 +207,11 @@ namespace MesSyStreaming.TestStandInterface
                             else
                             {
                                 Logger.Error(new Exception("MesSyCanLinPublisherAutom: Identifyer Error."));
+                                // The body is skipped, so the next packet starts at its header.
+                                networkStream.Read(new byte[numberOfBytesToRead], 0, numberOfBytesToRead);
+                                publicationDelayed = false;
+                                stream.Close();
+                                stream.Dispose();
                             }
 
                         }

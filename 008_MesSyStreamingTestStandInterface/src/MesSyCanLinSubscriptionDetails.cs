@@ -32,8 +32,8 @@ namespace MesSyStreaming.TestStandInterface
         }
 
         /// <summary>
-        /// The IP match and the source match are checked separately. A packet whose index and
-        /// source match a source on a different subscribed device also passes.
+        /// The packet's index and source must match a source of the subscribed device with the
+        /// packet's IP address.
         /// </summary>
         public bool SubscriptionMatches(IPublicationDetails publicationDetails)
         {
@@ -57,6 +57,8 @@ namespace MesSyStreaming.TestStandInterface
 
             foreach (SubscribedDevice deviceCandidate in SubscribedDevices)
             {
+                if (deviceCandidate.IpAddress != ((MesSyCanLinPublicationDetails)publicationDetails).IpAddress)
+                    continue;
                 foreach (SubscribedSource source in deviceCandidate.SubscribedSources)
                 {
                     retVal = ((source.MicrocontrollerIndex == ((MesSyCanLinPublicationDetails)publicationDetails).MicrocontrollerIndex)

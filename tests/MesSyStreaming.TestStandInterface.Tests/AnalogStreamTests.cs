@@ -70,11 +70,15 @@ namespace MesSyStreaming.TestStandInterface.Tests
                 speed.AddSignalDestination("Word", "Speed");
                 var lin = new FrameDestination("LinGroup", 0x10);
                 lin.AddSignalDestination("Low", "LinLow");
+                // The device sends 0x100 and 0x200 in one packet; they go to different groups.
+                var status = new FrameDestination("StatusGroup", 0x100);
+                status.AddSignalDestination("Low", "StatusLow");
                 mapping.AddFrameDestination(speed);
                 mapping.AddFrameDestination(lin);
+                mapping.AddFrameDestination(status);
                 var canSubscription = new MesSyCanLinSubscriptionDetails(new List<SubscribedDevice> { new SubscribedDevice("127.0.0.1", Devices.CanLinPort, new List<SubscribedSource> { new SubscribedSource(0, 0, "CAN"), new SubscribedSource(0, 2, "LIN") }) });
                 var created = new DateTime(2025, 1, 2, 3, 4, 5, DateTimeKind.Utc);
-                AnalogStreamApi.StartFileStreamingWithCan("mixed", Description(folder["mixed.tdms"], "Dev1:A0", "CanGroup:#TimingChannel#,Speed", "LinGroup:#TimingChannel#,LinLow"),
+                AnalogStreamApi.StartFileStreamingWithCan("mixed", Description(folder["mixed.tdms"], "Dev1:A0", "CanGroup:#TimingChannel#,Speed", "LinGroup:#TimingChannel#,LinLow", "StatusGroup:#TimingChannel#,StatusLow"),
                     canSubscription, Channels().Take(1).ToList(), CanLinStreamTests.Frames(), mapping, created);
                 Folder.Wait(1000);
                 Assert.Equal(StreamType.Mixed, CommonApi.GetStreamType("mixed"));
@@ -86,6 +90,9 @@ namespace MesSyStreaming.TestStandInterface.Tests
                 Assert.All(file.Values("Dev1", "A0"), v => Assert.Equal(100.0, v));
                 Assert.InRange(file.Values("CanGroup", "Speed").Count, 5, 30);
                 Assert.All(file.Values("CanGroup", "Speed"), v => Assert.Equal(0x1234 * 0.5, v));
+                Assert.Equal(file.Values("CanGroup", "Speed").Count, file.Values("CanGroup", "#TimingChannel#").Count);
+                Assert.Equal(file.Values("CanGroup", "Speed").Count, file.Values("StatusGroup", "StatusLow").Count);
+                Assert.All(file.Values("StatusGroup", "StatusLow"), v => Assert.Equal(1.0, v));
                 Assert.All(file.Values("LinGroup", "LinLow"), v => Assert.Equal(0xAA * 1.0, v));
                 List<DateTime> times = file.Values("CanGroup", "#TimingChannel#").Concat(file.Values("LinGroup", "#TimingChannel#")).Cast<DateTime>().ToList();
                 Assert.Equal(created, times.Min());

@@ -1,6 +1,10 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using MesSyDevice;
+using RENDANOR.EventMessaging;
 using RENDANOR.EventMessaging.GenericSubscriber;
 using Xunit;
 
@@ -53,6 +57,39 @@ namespace MesSyStreaming.TestStandInterface.Tests
                 string raw = File.ReadAllLines(folder["raw.asc"])[0];
                 Assert.Matches(@"^[0-9.,E-]+\t00 33 00 6D 00 00 00 00 22 00 00 42 00 00 01 00 01 02 ", raw);
             }
+        }
+
+        [Fact]
+        public void PublisherSkipsOtherPacketsFinishesSplitPacketsAndConnectsAgain()
+        {
+            var aggregator = new EventAggregator();
+            var received = new List<MesSyCanLinMessage>();
+            aggregator.Subscribe<MesSyCanLinMessage>(m => { lock (received) received.Add(m); }, new MesSyCanLinSubscriptionDetails("127.0.0.1", 0, 0, 2, ""));
+            // A packet without records: its body is the 8-byte time stamp.
+            byte[] packet = new CanLinDevice().Packet(2, 1000);
+            byte[] other = new byte[11 + 20];
+            other[1] = 29;
+            other[3] = (byte)'s';
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var publisher = new MesSyCanLinPublisherAutom(aggregator, "127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+            for (int connection = 0; connection < 2; connection++)
+            {
+                publisher.Connect();
+                using (TcpClient client = listener.AcceptTcpClient())
+                {
+                    client.GetStream().Write(other, 0, other.Length);
+                    // The last 4 bytes of the packet arrive a few ticks later.
+                    client.GetStream().Write(packet, 0, packet.Length - 4);
+                    Folder.Wait(300);
+                    client.GetStream().Write(packet, packet.Length - 4, 4);
+                    Folder.Wait(300);
+                    publisher.Disconnect();
+                }
+            }
+            listener.Stop();
+            Assert.Equal(2, received.Count);
+            Assert.All(received, m => Assert.Equal(packet, m.Data));
         }
 
         [Fact]

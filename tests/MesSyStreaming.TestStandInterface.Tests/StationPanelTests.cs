@@ -60,6 +60,10 @@ namespace MesSyStreaming.TestStandInterface.Tests
             Assert.False(subscription.SubscriptionMatches(new MesSyCanLinPublicationDetails("10.0.0.1", 1, 2)));
             Assert.False(subscription.SubscriptionMatches(new MesSyCanLinPublicationDetails("10.0.0.1", 0, 3)));
             Assert.False(subscription.SubscriptionMatches(new PublicationString("10.0.0.1")));
+            var twoDevices = new MesSyCanLinSubscriptionDetails(new List<SubscribedDevice> { new SubscribedDevice("10.0.0.1", 1, new List<SubscribedSource> { new SubscribedSource(0, 2, "LIN") }), new SubscribedDevice("10.0.0.2", 1, new List<SubscribedSource> { new SubscribedSource(1, 0, "CAN") }) });
+            Assert.True(twoDevices.SubscriptionMatches(new MesSyCanLinPublicationDetails("10.0.0.2", 1, 0)));
+            // Controller 1, source 0 is subscribed on the other device only.
+            Assert.False(twoDevices.SubscriptionMatches(new MesSyCanLinPublicationDetails("10.0.0.1", 1, 0)));
             Assert.Throws<System.Exception>(() => new CanLinStreamApiCore().ConfigureTrace("x", null, new[] { "a", "b" }, new[] { 1, 1 }, new[] { 0 }, new[] { 0, 0 }, new[] { "", "" }, 0, "x", 1, 1));
         }
     }
