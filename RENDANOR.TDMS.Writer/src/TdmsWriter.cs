@@ -2,7 +2,6 @@ using NationalInstruments;
 using NationalInstruments.Tdms;
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 
 using System.Linq;
@@ -210,9 +209,9 @@ namespace RENDANOR.TDMS.Writer
                     SByte value = (SByte)propertyValue;
                     this.tdmsFile.AddProperty(new TdmsProperty(propertyName, TdmsPropertyDataType.Int8, value));
                 }
-                else if (propertyValue is string value2)
+                else if (propertyValue is string stringValue)
                 {
-                    this.tdmsFile.AddProperty(new TdmsProperty(propertyName, TdmsPropertyDataType.String, value2));
+                    this.tdmsFile.AddProperty(new TdmsProperty(propertyName, TdmsPropertyDataType.String, stringValue));
                 }
                 else if (propertyValue is UInt16)
                 {
@@ -393,8 +392,6 @@ namespace RENDANOR.TDMS.Writer
         {
             lock (syncCallsLock)
             {
-                Stopwatch stopwatch2 = new Stopwatch();
-                stopwatch2.Start();
                 // Having scaling information picks the path. Scaled channels use the caller's
                 // DataType to choose T. Unscaled channels use the data type stored on the channel
                 // itself.
@@ -405,9 +402,7 @@ namespace RENDANOR.TDMS.Writer
                 else
                 {
                     this.AppendDataWithoutScaling(ChannelGroupName, ChannelName, Data);
-
                 }
-                stopwatch2.Stop();
             }
         }
 
@@ -559,7 +554,6 @@ namespace RENDANOR.TDMS.Writer
                 {
                     if (Data is T)
                     {
-                        T value = (T)Data;
                         throw new NotSupportedException("Scalar data is not supported for scaled channels.");
                     }
                 }
@@ -601,8 +595,8 @@ namespace RENDANOR.TDMS.Writer
             lock (syncCallsLock)
             {
                 // The options array has one entry per waveform, in the same order.
-                TdmsAnalogWaveformWriteOptions[] tdmsAnalogWaveformWriteOptions = new TdmsAnalogWaveformWriteOptions[waveforms.Count()];
-                for (int i = 0; i < waveforms.Count(); i++)
+                TdmsAnalogWaveformWriteOptions[] tdmsAnalogWaveformWriteOptions = new TdmsAnalogWaveformWriteOptions[waveforms.Length];
+                for (int i = 0; i < waveforms.Length; i++)
                 {
                     // Scaled data is written only for waveforms whose scale mode is not None. That
                     // means only channels that have registered scaling.
@@ -622,7 +616,7 @@ namespace RENDANOR.TDMS.Writer
                 {
                     // First throws InvalidOperationException when a waveform names a channel that
                     // is not in the group.
-                    matchingChannels.Add(allChannelsInGroup.Where(item => item.Name == waveform.ChannelName).First() as TdmsChannel);
+                    matchingChannels.Add(allChannelsInGroup.Where(item => item.Name == waveform.ChannelName).First());
                 }
                 return matchingChannels.ToArray();
             }
@@ -648,7 +642,6 @@ namespace RENDANOR.TDMS.Writer
                     AnalogWaveform<T> analogWaveform = new AnalogWaveform<T>(0);
                     // If Data is not exactly a T[], "as" yields null and Append receives null.
                     analogWaveform.Append(waveforms[k].Data as T[]);
-                    WaveformScaleMode waveformScaleMode = analogWaveform.ScaleMode;
                     // Channels without scaling get WaveformScaleMode.None here, and the write
                     // options above follow from that.
                     analogWaveform.ScaleMode = this.GetTdmsChannelScaleMode(waveforms[k].ChannelGroupName, waveforms[k].ChannelName);
@@ -663,12 +656,12 @@ namespace RENDANOR.TDMS.Writer
         {
             lock (syncCallsLock)
             {
-                TdmsChannelCollection channelscollection = group.GetChannels();
+                TdmsChannelCollection groupChannels = group.GetChannels();
                 // The channel list is copied out in the group's own order.
-                TdmsChannel[] channelArray = new TdmsChannel[channelscollection.Count()];
-                for (int i = 0; i < channelscollection.Count; i++)
+                TdmsChannel[] channelArray = new TdmsChannel[groupChannels.Count];
+                for (int i = 0; i < groupChannels.Count; i++)
                 {
-                    channelArray[i] = channelscollection[i];
+                    channelArray[i] = groupChannels[i];
                 }
                 return channelArray;
             }
@@ -681,8 +674,8 @@ namespace RENDANOR.TDMS.Writer
                 TdmsChannelCollection groupChannels = group.GetChannels();
                 // The array length is the group's channel count, so ChannelNames needs at least
                 // that many entries. Entry i decides which channel lands at slot i.
-                TdmsChannel[] channelArray = new TdmsChannel[groupChannels.Count()];
-                for (int i = 0; i < groupChannels.Count(); i++)
+                TdmsChannel[] channelArray = new TdmsChannel[groupChannels.Count];
+                for (int i = 0; i < groupChannels.Count; i++)
                 {
                     // GetChannel returns null for an unknown name. IndexOf then gives -1, and the
                     // indexer below throws.
@@ -736,7 +729,6 @@ namespace RENDANOR.TDMS.Writer
                     // returns null.
                     if (Data is T)
                     {
-                        T value = (T)Data;
                         throw new NotSupportedException("Scalar data is not supported for waveforms.");
                     }
                     else
