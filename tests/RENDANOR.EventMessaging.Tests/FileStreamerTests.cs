@@ -91,7 +91,7 @@ namespace RENDANOR.EventMessaging.Tests
                 batch.publicationDetails = device;
                 aggregator.Publish(batch);
                 // The first self-writing message of a file writes its start properties.
-                aggregator.Publish(new xyAnanlogDeviceMessage<short>(new AnalogDeviceMessage<short>(new short[] { 10, 0, 20 }, TdmsSupportedDataTypes.Int16, new List<DateTime> { time }, new AnalogDevicePublicationDetails("10.0.0.1", 5000, 1, 3))));
+                aggregator.Publish(new AnalogDeviceTdmsMessage<short>(new AnalogDeviceMessage<short>(new short[] { 10, 0, 20 }, TdmsSupportedDataTypes.Int16, new List<DateTime> { time }, new AnalogDevicePublicationDetails("10.0.0.1", 5000, 1, 3))));
                 var single = new TimedChannelMessage("Can", "Time", new TimedChannelPoint(time.AddSeconds(1), new List<KeyValuePair<string, double>> { new KeyValuePair<string, double>("Speed", 43) })) { publicationDetails = device };
                 aggregator.Publish(single);
                 var container = new TdmsWaveformsContainer(device);

@@ -55,8 +55,7 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
             using (TextReader reader = new StreamReader(filename))
             using (XmlReader xmlReader = XmlReader.Create(reader, settings))
             {
-                var frames = (List<XnetFrame>)serializer.Deserialize(xmlReader);
-                return frames;
+                return (List<XnetFrame>)serializer.Deserialize(xmlReader);
             }
         }
     }

@@ -52,9 +52,9 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
             s.Append(this.IsRxMessage ? "Rx   d" : "Tx   d");
             s.Append("\t");
             // The count and the hex dump cover all of Data, including the leading interface byte.
-            s.Append(this.Data.Count().ToString()); //Length of Data-array as it was created in the .dll (not including DLC) (Length of Data array is therefore different than actual DLC!
+            s.Append(this.Data.Length.ToString()); //Length of Data-array as it was created in the .dll (not including DLC) (Length of Data array is therefore different than actual DLC!
             s.Append("\t");
-            s.Append(DataConversion.ByteArrayToHexString(this.Data.Take(this.Data.Count()).ToArray()));
+            s.Append(DataConversion.ByteArrayToHexString(this.Data));
             s.Append(Environment.NewLine);
             return Encoding.UTF8.GetBytes(s.ToString());
         }

@@ -88,8 +88,8 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
             lock (syncCallsLock)
             {
                 string FilePath = FileName.HandleFilePathTags(TdmsFilePath);
-                string TdmsFileNameCandidate = FileName.GetIndexedPathIfNeccessary(FilePath);
-                FileName.CreateDirecotryIfNeccessary(TdmsFileNameCandidate);
+                string TdmsFileNameCandidate = FileName.GetIndexedPathIfNecessary(FilePath);
+                FileName.CreateDirectoryIfNecessary(TdmsFileNameCandidate);
 
                 return TdmsFileNameCandidate;
             }
@@ -137,9 +137,9 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
                 {
                     AnalogMessage analogMessage = Message as AnalogMessage;
                     if (analogMessage.publicationDetails is AnalogChannelPublicationDetails)
-                        WriteSingleChannelToFile(analogMessage as AnalogMessage);
+                        WriteSingleChannelToFile(analogMessage);
                     else if (analogMessage.publicationDetails is AnalogDevicePublicationDetails)
-                        WriteWaveformsToFile(analogMessage as AnalogMessage);
+                        WriteWaveformsToFile(analogMessage);
                 }
                 else if (Message is TimedChannelMessages)
                 {

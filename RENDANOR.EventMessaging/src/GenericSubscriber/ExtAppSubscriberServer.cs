@@ -12,8 +12,8 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
     /// </summary>
     public class ExtAppSubscriberServer 
     {
-        public delegate void ClientConnectedEvent(object a, EventArgs e);
-        public delegate void ClientDisconnectedEvent(object a, EventArgs e);
+        public delegate void ClientConnectedEvent(object sender, EventArgs e);
+        public delegate void ClientDisconnectedEvent(object sender, EventArgs e);
         public event ClientConnectedEvent ConnectedEvent;
         public event ClientDisconnectedEvent DisconnectedEvent;
 
@@ -77,7 +77,7 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
                         {
                             // A failed exchange resets the connection. A successful one leaves the
                             // state at Transmission so the next call serves the next request.
-                            if (!TrasnmissionSuccessful<MessageType, SubscriptionDetails>())
+                            if (!TransmissionSuccessful<MessageType, SubscriptionDetails>())
                             {
                                 ConnectionLost<MessageType, SubscriptionDetails>();
                             }
@@ -91,7 +91,7 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
         /// Returns true only after answering a "GetMessages" request. "CloseConnection", any other
         /// text or no message at all returns false, and the caller tears the connection down.
         /// </summary>
-        private bool TrasnmissionSuccessful<MessageType, SubscriptionDetails>()
+        private bool TransmissionSuccessful<MessageType, SubscriptionDetails>()
         {
             lock (locker)
             {
@@ -154,7 +154,7 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
                 {
                     if (message.MessageText == "Configuration")
                     {
-                        subscriptionDetails = (ISubscription)(object)message.GetData<SubscriptionDetails>(); 
+                        subscriptionDetails = (ISubscription)message.GetData<SubscriptionDetails>(); 
                         // A fresh memory per connection, so messages from an earlier client are
                         // not handed to the new one.
                         eventMemory = new EventMemory(eventAggregator, 10);

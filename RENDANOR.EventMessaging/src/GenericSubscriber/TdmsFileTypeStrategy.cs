@@ -18,12 +18,12 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
 
         public TdmsFileTypeStrategy(ISubscription SubscriptionDetails, TdmsFileDescription tdmsFileDescription)
         {
-            CheckAndAddSubsription(SubscriptionDetails,tdmsFileDescription);
+            CheckAndAddSubscription(SubscriptionDetails,tdmsFileDescription);
         }
 
         public TdmsFileTypeStrategy(ISubscription SubscriptionDetails, TdmsFileDescription tdmsFileDescription,ITdmsConverter converter)
         {
-            CheckAndAddSubsription(SubscriptionDetails, tdmsFileDescription);
+            CheckAndAddSubscription(SubscriptionDetails, tdmsFileDescription);
             this.converter = converter;
         }
 
@@ -31,7 +31,7 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
         /// Only an AnalogChannelSubscription is accepted. Any other subscription, or null, throws
         /// ArgumentException.
         /// </summary>
-        private void CheckAndAddSubsription(ISubscription SubscriptionDetails,TdmsFileDescription tdmsFileDescription)
+        private void CheckAndAddSubscription(ISubscription SubscriptionDetails,TdmsFileDescription tdmsFileDescription)
         {
             if (SubscriptionDetails is AnalogChannelSubscription)
             {

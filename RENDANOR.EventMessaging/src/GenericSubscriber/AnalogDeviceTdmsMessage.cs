@@ -7,11 +7,11 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
     /// Wraps an AnalogDeviceMessage and passes on its publication details, so subscription matching
     /// sees the inner message.
     /// </summary>
-    public class xyAnanlogDeviceMessage<T> : EventAggregatorMessage, ISupportTdms
+    public class AnalogDeviceTdmsMessage<T> : EventAggregatorMessage, ISupportTdms
     {
         public AnalogDeviceMessage<T> internalMessage { get; private set; }
 
-        public xyAnanlogDeviceMessage(AnalogDeviceMessage<T> message)
+        public AnalogDeviceTdmsMessage(AnalogDeviceMessage<T> message)
         {
             this.internalMessage = message;
             this.publicationDetails = message.publicationDetails;
@@ -35,10 +35,8 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
         {
             foreach (SubscribedAnalogChannel channel in (subscription as AnalogChannelSubscription).subscribedSources)
             {
-                // The first assignment is always overwritten. The start time is the first
-                // timestamp, and an empty Timestamps list throws.
-                DateTime waveformStartTime = new DateTime(1904, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-                waveformStartTime = internalMessage.Timestamps[0];
+                // The start time is the first timestamp, and an empty Timestamps list throws.
+                DateTime waveformStartTime = internalMessage.Timestamps[0];
                 tdmsWriter.CreateChannelProperty(channel.FileDestination.GroupName, channel.FileDestination.ChannelName, "wf_start_time", waveformStartTime);
             }
         }

@@ -28,7 +28,7 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
             {
                 tdmsWriter.AppendDataToChannel(ChannelGroup, TimingChannelName, TimedChannelPoint.timeStamp, TdmsSupportedDataTypes.DateTime);
 
-                foreach (System.Collections.Generic.KeyValuePair<string, double> valuePair in TimedChannelPoint.ChannelValuePairs)
+                foreach (KeyValuePair<string, double> valuePair in TimedChannelPoint.ChannelValuePairs)
                 {
                     tdmsWriter.AppendDataToChannel(ChannelGroup, valuePair.Key, valuePair.Value, TdmsSupportedDataTypes.Double);
                 }

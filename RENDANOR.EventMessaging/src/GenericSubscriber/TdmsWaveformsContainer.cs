@@ -1,3 +1,4 @@
+using RENDANOR.TDMS.Writer;
 using System;
 using System.Collections.Generic;
 
@@ -11,7 +12,7 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
         /// <summary>
         /// AppendToTdms writes every waveform as double, whatever DataType was given.
         /// </summary>
-        private List<RENDANOR.TDMS.Writer.Waveform> Waveforms = new List<TDMS.Writer.Waveform>();
+        private List<Waveform> Waveforms = new List<Waveform>();
 
         private class TimedChannel
         {
@@ -34,9 +35,9 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
             base.publicationDetails = publication;
         }
 
-        public void AddWaveform(string ChannelGroupName, string ChannelName, object Data, TDMS.Writer.TdmsSupportedDataTypes DataType)
+        public void AddWaveform(string ChannelGroupName, string ChannelName, object Data, TdmsSupportedDataTypes DataType)
         {            
-            this.Waveforms.Add(new RENDANOR.TDMS.Writer.Waveform(ChannelGroupName, ChannelName, Data, DataType));
+            this.Waveforms.Add(new Waveform(ChannelGroupName, ChannelName, Data, DataType));
         }
 
         public void AddTimingChannel(string ChannelGroupName, string ChannelName, DateTime[] Data)
@@ -48,7 +49,7 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
         /// Waveforms are appended before timing channels. An empty list writes nothing for that
         /// part.
         /// </summary>
-        public void AppendToTdms(TDMS.Writer.TdmsWriter tdmsWriter, ISubscription subscription)
+        public void AppendToTdms(TdmsWriter tdmsWriter, ISubscription subscription)
         {
             if (Waveforms.Count > 0)
             {
@@ -59,7 +60,7 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
             {
                 foreach (TimedChannel channel in TimedChannels)
                 {
-                    tdmsWriter.AppendDataToChannel(channel.ChannelGroupName, channel.ChannelName, channel.Data, TDMS.Writer.TdmsSupportedDataTypes.DateTime);
+                    tdmsWriter.AppendDataToChannel(channel.ChannelGroupName, channel.ChannelName, channel.Data, TdmsSupportedDataTypes.DateTime);
                 }
             }
         }
@@ -67,7 +68,7 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
         /// <summary>
         /// Adds no start properties. When this is the first message of a file, that file gets none.
         /// </summary>
-        public void CreateProperties(TDMS.Writer.TdmsWriter tdmsWriter, ISubscription subscription)
+        public void CreateProperties(TdmsWriter tdmsWriter, ISubscription subscription)
         {
         }
     }

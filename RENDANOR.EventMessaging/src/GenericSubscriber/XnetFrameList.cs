@@ -10,9 +10,9 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
     {
         List<XnetFrame> xnetFrames = new List<XnetFrame>();
     
-        public void AddFrame(XnetFrame xnetSignal)
+        public void AddFrame(XnetFrame xnetFrame)
         {
-            xnetFrames.Add(xnetSignal);    
+            xnetFrames.Add(xnetFrame);    
         }
 
         public void AddFrame (List<XnetSignal> Signals, string NameShort, string Comment, int ConfigStatus, byte[] DefaultPayload, uint ID,

@@ -10,26 +10,26 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
         /// Returns the path unchanged if it is free, otherwise the first free "name(n).ext" with n
         /// counting up from 1.
         /// </summary>
-        public static string GetIndexedPathIfNeccessary(string filePath)
+        public static string GetIndexedPathIfNecessary(string filePath)
         {
             if (File.Exists(filePath))
             {
                 string dir = Path.GetDirectoryName(filePath);
                 string newPath = "";
-                bool flag = true;
-                int idx = 1;
-                while (flag)
+                bool pathExists = true;
+                int index = 1;
+                while (pathExists)
                 {
-                    newPath = Path.Combine(dir, Path.GetFileNameWithoutExtension(filePath) + "(" + idx.ToString() + ")" + Path.GetExtension(filePath));
-                    flag = File.Exists(newPath);
-                    idx++;
+                    newPath = Path.Combine(dir, Path.GetFileNameWithoutExtension(filePath) + "(" + index.ToString() + ")" + Path.GetExtension(filePath));
+                    pathExists = File.Exists(newPath);
+                    index++;
                 }
                 filePath = newPath;
             }
             return filePath;
         }
 
-        public static void CreateDirecotryIfNeccessary(string filePath)
+        public static void CreateDirectoryIfNecessary(string filePath)
         {
             // Creating the parent directory when it already exists does nothing; a bare file name
             // has none and goes to the working folder.

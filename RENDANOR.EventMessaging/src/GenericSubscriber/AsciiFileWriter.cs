@@ -68,17 +68,17 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
         {
             lock(locker)
             {
-                if ((dataToWrite.Count() > 0) && (fileStream != null) && fileStream.CanWrite)
+                if ((dataToWrite.Length > 0) && (fileStream != null) && fileStream.CanWrite)
                 {
                     //normal write: pure writing without any handling needed
                     if (fileStream.Length < maxFileSize)
                     {
-                        WriteTask = streamBuffer.WriteAsync(dataToWrite, 0, dataToWrite.Count());
+                        WriteTask = streamBuffer.WriteAsync(dataToWrite, 0, dataToWrite.Length);
                     }
                     //handle recording: write the last dataset and handle the new file then for the next dataset
                     else
                     {
-                        WriteTask = streamBuffer.WriteAsync(dataToWrite, 0, dataToWrite.Count());
+                        WriteTask = streamBuffer.WriteAsync(dataToWrite, 0, dataToWrite.Length);
                         // Rotates after the record that crossed the limit, so that record ends the
                         // old file and the next one starts the new file.
                         ReplaceFile();
@@ -154,17 +154,16 @@ namespace RENDANOR.EventMessaging.GenericSubscriber
                 {
                     string dir = Path.GetDirectoryName(path);
                     string newPath = "";
-                    bool flag = true;
-                    int idx = 1;
+                    bool pathExists = true;
+                    int index = 1;
                     // Tries "name(1).ext", then "name(2).ext" and so on until an unused name is
                     // found.
-                    while (flag)
+                    while (pathExists)
                     {
-                        newPath = Path.Combine(dir, Path.GetFileNameWithoutExtension(path) + "(" + idx.ToString() + ")" + Path.GetExtension(path));
-                        flag = File.Exists(newPath);
-                        idx++;
+                        newPath = Path.Combine(dir, Path.GetFileNameWithoutExtension(path) + "(" + index.ToString() + ")" + Path.GetExtension(path));
+                        pathExists = File.Exists(newPath);
+                        index++;
                     }
-                    path = newPath;
 
                     return File.OpenWrite(newPath);
                 }
