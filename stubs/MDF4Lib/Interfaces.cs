@@ -22,8 +22,8 @@ namespace MDF4Lib
         public string GetDescription<E>(ref E errorCode) where E : struct => M.Description;
         public IComment* GetComment<E>(ref E errorCode) where E : struct => Native.New<IComment>(M.Comment);
         public ISourceInfo* GetSourceInfo<E>(ref E errorCode) where E : struct => Native.New<ISourceInfo>(M.Source);
-        public int GetCompositionType<E>(ref E errorCode) where E : struct => (int)(M.CompositionType);
-        public int GetComponentType<E>(ref E errorCode) where E : struct => (int)(M.ComponentType);
+        public int GetCompositionType<E>(ref E errorCode) where E : struct => M.CompositionType;
+        public int GetComponentType<E>(ref E errorCode) where E : struct => M.ComponentType;
         public IConversion* GetConversion<E>(ref E errorCode) where E : struct => Native.New<IConversion>(M.Conversion);
         public IUnit* GetUnit<E>(bool channelOnly, ref E errorCode) where E : struct => Native.New<IUnit>(M.Unit ?? (channelOnly ? null : M.Conversion?.Unit));
         public byte GetPrecision<E>(bool channelOnly, ref E errorCode) where E : struct => channelOnly || M.Conversion == null ? M.Precision : M.Conversion.Precision;
@@ -38,7 +38,7 @@ namespace MDF4Lib
         public IChannel* CreateChildVLSDChannel<E>(string name, uint relativeByteOffset, int channelDataType, IComment* comment, IUnit* unit, IConversion* conversion, int flags, uint invalBitPos, ref E errorCode) where E : struct => Native.New<IChannel>(M.AddChild(ChannelModel.Vlsd, name, relativeByteOffset, 64, channelDataType, Native.Get<CommentModel>(comment), Native.Get<UnitModel>(unit), Native.Get<ConversionModel>(conversion), null, flags, invalBitPos, 0, ref errorCode));
         public IChannel* GetDefaultXChannel<E>(ref E errorCode) where E : struct => Native.New<IChannel>(M.Group.Master(1));
         public IDataPointer* CreateDataPointerEx<E>(int flags, ref E errorCode) where E : struct => Native.New<IDataPointer>(new DataPointerModel(M.Group));
-        public int ConvertToArray(ushort dimCount, ulong[] dimSizeArray, int arrayType, int arrayProperties, uint arg4, uint arg5) => (int)(M.ConvertToArray(dimCount, dimSizeArray, arrayType, arrayProperties));
+        public int ConvertToArray(ushort dimCount, ulong[] dimSizeArray, int arrayType, int arrayProperties, uint arg4, uint arg5) => M.ConvertToArray(dimCount, dimSizeArray, arrayType, arrayProperties);
         public IArrayInfo* GetArrayInfo<E>(ref E errorCode) where E : struct => Native.New<IArrayInfo>(M.Array ?? Native.Fail<ArrayModel, E>(ref errorCode, Err.eNotFound));
         public IEventSet* GetEventSet<E>(int filterFlags, ref E errorCode) where E : struct => Native.New<IEventSet>(M.Group.File.EventsOf(M));
     }
@@ -90,7 +90,7 @@ namespace MDF4Lib
         public Field GetAdditionalCommentFieldProperties<E>(ulong index, ref E errorCode) where E : struct => Native.At(M.AdditionalFields, index, ref errorCode);
         public Field[] GetAdditionalCommentFieldPropertiesList<E>(ref E errorCode) where E : struct => M.AdditionalFields.ToArray();
         public void Close() => M.Close();
-        public int SetCommentTextAndFields(string comment, string author, string department, string project, string subject, Field[] additionalCommentFields, int mergeFlags) => (int)(M.SetCommentTextAndFields(comment, author, department, project, subject, additionalCommentFields, mergeFlags));
+        public int SetCommentTextAndFields(string comment, string author, string department, string project, string subject, Field[] additionalCommentFields, int mergeFlags) => M.SetCommentTextAndFields(comment, author, department, project, subject, additionalCommentFields, mergeFlags);
     }
 
     /// <summary>
@@ -103,11 +103,11 @@ namespace MDF4Lib
         internal ManagerModel M => (ManagerModel)Native.Target(Handle);
 
         public IFile* OpenFile<E>(string filePath, ref E errorCode, int mode, bool allowMultiThreading) where E : struct => Native.New<IFile>(M.Open(filePath, mode, ref errorCode));
-        public int SortFile(string srcFilePath, string dstFilePath, uint flags, object progressCallback) => (int)(M.Sort(srcFilePath, dstFilePath, flags, progressCallback));
+        public int SortFile(string srcFilePath, string dstFilePath, uint flags, object progressCallback) => M.Sort(srcFilePath, dstFilePath, flags, progressCallback);
         public string GetLibraryVersion(ref byte majorVersion, ref byte minorVersion, ref byte revision) => ManagerModel.Version(ref majorVersion, ref minorVersion, ref revision);
         public string GetInterfaceVersion(ref byte majorVersion, ref byte minorVersion, ref byte revision) => ManagerModel.Version(ref majorVersion, ref minorVersion, ref revision);
         public ushort GetMaxSupportedMdfVersion(byte majorVersion) => (ushort)(majorVersion == 4 ? 420 : majorVersion == 3 ? 330 : 0);
-        public int LogMessage(int logLevel, string message) => (int)(M.Log(logLevel, message));
+        public int LogMessage(int logLevel, string message) => M.Log(logLevel, message);
         public IntPtr RegisterLogSink(object logSink, int minimumLevel) => M.AddSink(logSink, minimumLevel);
         public void UnregisterLogSink(IntPtr token) => M.RemoveSink(token);
         public IFileManager* AddRef() => Native.New<IFileManager>(M);
@@ -115,8 +115,8 @@ namespace MDF4Lib
         public string GetCustomerName() => "";
         public string GetSerialNumber() => "";
         public IFile* CreateFile<E>(string filePath, ushort mdfVersion, ref E errorCode, uint flags, bool allowMultiThreading, string progId) where E : struct => Native.New<IFile>(M.Create(filePath, mdfVersion, progId, ref errorCode));
-        public int FinalizeFile(string srcFilePath, string dstFilePath, uint flags, object progressCallback) => (int)(M.FinalizeFile(srcFilePath, dstFilePath, flags, progressCallback));
-        public int ValidateFile(string filePath, uint flags, object validateFileCallback, object progressCallback) => (int)(M.Validate(filePath, flags, validateFileCallback, progressCallback));
+        public int FinalizeFile(string srcFilePath, string dstFilePath, uint flags, object progressCallback) => M.FinalizeFile(srcFilePath, dstFilePath, flags, progressCallback);
+        public int ValidateFile(string filePath, uint flags, object validateFileCallback, object progressCallback) => M.Validate(filePath, flags, validateFileCallback, progressCallback);
     }
 
     /// <summary>
@@ -159,23 +159,23 @@ namespace MDF4Lib
         internal DataPointerModel M => (DataPointerModel)Native.Target(Handle);
 
         public bool GetInvalBitState<E>(IChannel* channel, ref E errorCode) where E : struct => M.Read(channel, ref errorCode, (r, c) => c.IsInvalid(r));
-        public int MultiReadInvalBitState(IChannel* channel, ref bool[] stateArray, uint arrayElements, ref uint elementsRead, uint interval) => (int)(M.MultiRead(channel, ref stateArray, arrayElements, ref elementsRead, interval, (r, c) => c.IsInvalid(r)));
+        public int MultiReadInvalBitState(IChannel* channel, ref bool[] stateArray, uint arrayElements, ref uint elementsRead, uint interval) => M.MultiRead(channel, ref stateArray, arrayElements, ref elementsRead, interval, (r, c) => c.IsInvalid(r));
         public int GetZipType<E>(ref E errorCode) where E : struct => -1;
-        public int ReadPhysValueDouble(IChannel* channel, ref double value, ref bool isValid) => (int)(M.ReadOne(channel, ref value, ref isValid, (r, c) => c.PhysDouble(r)));
-        public int ReadRawValueDouble(IChannel* channel, ref double value, ref bool isValid) => (int)(M.ReadOne(channel, ref value, ref isValid, (r, c) => c.RawDouble(r)));
-        public int ReadRawValueInt64(IChannel* channel, ref long value, ref bool isValid) => (int)(M.ReadOne(channel, ref value, ref isValid, (r, c) => c.RawInt64(r)));
-        public int ReadRawValueByteArray(IChannel* channel, ref byte[] byteArray, uint readSize, ref uint actualSize, ref bool isValid) => (int)(M.ReadBytes(channel, ref byteArray, readSize, ref actualSize, ref isValid));
-        public int MultiReadRawValueInt64(IChannel* channel, ref long[] valueArray, uint arrayElements, ref uint elementsRead, uint interval) => (int)(M.MultiRead(channel, ref valueArray, arrayElements, ref elementsRead, interval, (r, c) => c.RawInt64(r)));
-        public int MultiReadRawValueByteArray(IChannel* channel, ref byte[][] bufferArray, uint arrayElements, uint bufferSize, ref uint[] dataSizeArray, ref uint elementsRead, uint interval) => (int)(M.MultiReadSized(channel, ref bufferArray, arrayElements, bufferSize, ref dataSizeArray, ref elementsRead, interval, (r, c) => c.Bytes(r)));
-        public int MultiReadRawValueByteArrayIntoStream(IChannel* channel, ref byte[] byteStream, uint streamLength, uint maxElementsToRead, ref uint[] dataSizeArray, ref uint elementsRead, uint interval) => (int)(M.MultiReadStream(channel, ref byteStream, streamLength, maxElementsToRead, ref dataSizeArray, ref elementsRead, interval));
-        public int MultiReadTimeNsAndRawValueInt64(IChannel* channel, ref long[] timeStampArrayNs, ref long[] valueArray, uint arrayElements, ref uint elementsRead, uint interval) => (int)(M.MultiReadTimed(channel, ref timeStampArrayNs, ref valueArray, arrayElements, ref elementsRead, interval, (r, c) => c.RawInt64(r)));
-        public int MultiReadTimeNsAndRawValueByteArray(IChannel* channel, ref long[] timeStampArrayNs, ref byte[][] bufferArray, uint arrayElements, uint bufferSize, ref uint[] dataSizeArray, ref uint elementsRead, uint interval) => (int)(M.MultiReadTimedSized(channel, ref timeStampArrayNs, ref bufferArray, arrayElements, bufferSize, ref dataSizeArray, ref elementsRead, interval, (r, c) => c.Bytes(r)));
-        public int MultiReadPhysValueDoubleOfMultipleChannels(IntPtr[] channels, ref long[] timeStampArrayNs, ref double[][] valueArrays, uint arrayElements, ref uint elementsRead, uint interval) => (int)(M.MultiReadChannels(channels, ref timeStampArrayNs, ref valueArrays, arrayElements, ref elementsRead, interval));
-        public int ReadValueString(IChannel* channel, ref string stringBuffer, uint readSize, ref uint actualSize, ref bool isValid, bool physical) => (int)(M.ReadString(channel, ref stringBuffer, readSize, ref actualSize, ref isValid, physical));
-        public int MultiReadValueDouble(IChannel* channel, ref double[] valueArray, uint arrayElements, ref uint elementsRead, uint interval, bool physical) => (int)(M.MultiRead(channel, ref valueArray, arrayElements, ref elementsRead, interval, (r, c) => physical ? c.PhysDouble(r) : c.RawDouble(r)));
-        public int MultiReadValueStringIntern(IChannel* channel, ref string[] stringArray, uint arrayElements, uint stringSize, ref uint[] dataSizeArray, ref uint elementsRead, uint interval, bool physical) => (int)(M.MultiReadSized(channel, ref stringArray, arrayElements, stringSize, ref dataSizeArray, ref elementsRead, interval, (r, c) => c.Text(r, physical)));
-        public int MultiReadTimeNsAndValueDouble(IChannel* channel, ref long[] timeStampArrayNs, ref double[] valueArray, uint arrayElements, ref uint elementsRead, uint interval, bool physical) => (int)(M.MultiReadTimed(channel, ref timeStampArrayNs, ref valueArray, arrayElements, ref elementsRead, interval, (r, c) => physical ? c.PhysDouble(r) : c.RawDouble(r)));
-        public int MultiReadTimeNsAndValueString(IChannel* channel, ref long[] timeStampArrayNs, ref string[] stringArray, uint arrayElements, uint stringSize, ref uint[] dataSizeArray, ref uint elementsRead, uint interval, bool physical) => (int)(M.MultiReadTimedSized(channel, ref timeStampArrayNs, ref stringArray, arrayElements, stringSize, ref dataSizeArray, ref elementsRead, interval, (r, c) => c.Text(r, physical)));
+        public int ReadPhysValueDouble(IChannel* channel, ref double value, ref bool isValid) => M.ReadOne(channel, ref value, ref isValid, (r, c) => c.PhysDouble(r));
+        public int ReadRawValueDouble(IChannel* channel, ref double value, ref bool isValid) => M.ReadOne(channel, ref value, ref isValid, (r, c) => c.RawDouble(r));
+        public int ReadRawValueInt64(IChannel* channel, ref long value, ref bool isValid) => M.ReadOne(channel, ref value, ref isValid, (r, c) => c.RawInt64(r));
+        public int ReadRawValueByteArray(IChannel* channel, ref byte[] byteArray, uint readSize, ref uint actualSize, ref bool isValid) => M.ReadBytes(channel, ref byteArray, readSize, ref actualSize, ref isValid);
+        public int MultiReadRawValueInt64(IChannel* channel, ref long[] valueArray, uint arrayElements, ref uint elementsRead, uint interval) => M.MultiRead(channel, ref valueArray, arrayElements, ref elementsRead, interval, (r, c) => c.RawInt64(r));
+        public int MultiReadRawValueByteArray(IChannel* channel, ref byte[][] bufferArray, uint arrayElements, uint bufferSize, ref uint[] dataSizeArray, ref uint elementsRead, uint interval) => M.MultiReadSized(channel, ref bufferArray, arrayElements, bufferSize, ref dataSizeArray, ref elementsRead, interval, (r, c) => c.Bytes(r));
+        public int MultiReadRawValueByteArrayIntoStream(IChannel* channel, ref byte[] byteStream, uint streamLength, uint maxElementsToRead, ref uint[] dataSizeArray, ref uint elementsRead, uint interval) => M.MultiReadStream(channel, ref byteStream, streamLength, maxElementsToRead, ref dataSizeArray, ref elementsRead, interval);
+        public int MultiReadTimeNsAndRawValueInt64(IChannel* channel, ref long[] timeStampArrayNs, ref long[] valueArray, uint arrayElements, ref uint elementsRead, uint interval) => M.MultiReadTimed(channel, ref timeStampArrayNs, ref valueArray, arrayElements, ref elementsRead, interval, (r, c) => c.RawInt64(r));
+        public int MultiReadTimeNsAndRawValueByteArray(IChannel* channel, ref long[] timeStampArrayNs, ref byte[][] bufferArray, uint arrayElements, uint bufferSize, ref uint[] dataSizeArray, ref uint elementsRead, uint interval) => M.MultiReadTimedSized(channel, ref timeStampArrayNs, ref bufferArray, arrayElements, bufferSize, ref dataSizeArray, ref elementsRead, interval, (r, c) => c.Bytes(r));
+        public int MultiReadPhysValueDoubleOfMultipleChannels(IntPtr[] channels, ref long[] timeStampArrayNs, ref double[][] valueArrays, uint arrayElements, ref uint elementsRead, uint interval) => M.MultiReadChannels(channels, ref timeStampArrayNs, ref valueArrays, arrayElements, ref elementsRead, interval);
+        public int ReadValueString(IChannel* channel, ref string stringBuffer, uint readSize, ref uint actualSize, ref bool isValid, bool physical) => M.ReadString(channel, ref stringBuffer, readSize, ref actualSize, ref isValid, physical);
+        public int MultiReadValueDouble(IChannel* channel, ref double[] valueArray, uint arrayElements, ref uint elementsRead, uint interval, bool physical) => M.MultiRead(channel, ref valueArray, arrayElements, ref elementsRead, interval, (r, c) => physical ? c.PhysDouble(r) : c.RawDouble(r));
+        public int MultiReadValueStringIntern(IChannel* channel, ref string[] stringArray, uint arrayElements, uint stringSize, ref uint[] dataSizeArray, ref uint elementsRead, uint interval, bool physical) => M.MultiReadSized(channel, ref stringArray, arrayElements, stringSize, ref dataSizeArray, ref elementsRead, interval, (r, c) => c.Text(r, physical));
+        public int MultiReadTimeNsAndValueDouble(IChannel* channel, ref long[] timeStampArrayNs, ref double[] valueArray, uint arrayElements, ref uint elementsRead, uint interval, bool physical) => M.MultiReadTimed(channel, ref timeStampArrayNs, ref valueArray, arrayElements, ref elementsRead, interval, (r, c) => physical ? c.PhysDouble(r) : c.RawDouble(r));
+        public int MultiReadTimeNsAndValueString(IChannel* channel, ref long[] timeStampArrayNs, ref string[] stringArray, uint arrayElements, uint stringSize, ref uint[] dataSizeArray, ref uint elementsRead, uint interval, bool physical) => M.MultiReadTimedSized(channel, ref timeStampArrayNs, ref stringArray, arrayElements, stringSize, ref dataSizeArray, ref elementsRead, interval, (r, c) => c.Text(r, physical));
     }
 
     /// <summary>
@@ -188,11 +188,11 @@ namespace MDF4Lib
         internal WriterModel M => (WriterModel)Native.Target(Handle);
 
         public ulong GetRecordCount<E>(ref E errorCode) where E : struct => (ulong)M.Group.Records.Count;
-        public int WriteRawValueDouble(IChannel* channel, double value) => (int)(M.Write(channel, (c, r) => c.SetRawDouble(r, value)));
-        public int WriteRawValueInt64(IChannel* channel, long value) => (int)(M.Write(channel, (c, r) => c.SetRawInt64(r, value)));
-        public int WriteRawValueByteArray(IChannel* channel, byte[] value) => (int)(M.Write(channel, (c, r) => c.SetBytes(r, value)));
-        public int SetInvalBitState(IChannel* channel, bool invalid) => (int)(M.Write(channel, (c, r) => c.SetInvalid(r, invalid)));
-        public int WriteRecord() => (int)(M.WriteRecord());
+        public int WriteRawValueDouble(IChannel* channel, double value) => M.Write(channel, (c, r) => c.SetRawDouble(r, value));
+        public int WriteRawValueInt64(IChannel* channel, long value) => M.Write(channel, (c, r) => c.SetRawInt64(r, value));
+        public int WriteRawValueByteArray(IChannel* channel, byte[] value) => M.Write(channel, (c, r) => c.SetBytes(r, value));
+        public int SetInvalBitState(IChannel* channel, bool invalid) => M.Write(channel, (c, r) => c.SetInvalid(r, invalid));
+        public int WriteRecord() => M.WriteRecord();
     }
 
     /// <summary>
@@ -246,7 +246,7 @@ namespace MDF4Lib
         public string GetText<E>(ref E errorCode) where E : struct => M.Text;
         public string GetXml<E>(ref E errorCode) where E : struct => M.Xml;
         public string GetPlainText<E>(ref E errorCode) where E : struct => M.PlainText;
-        public int GetParentType<E>(ref E errorCode) where E : struct => (int)(M.ParentType);
+        public int GetParentType<E>(ref E errorCode) where E : struct => M.ParentType;
         public ICommentFieldSet* GetCommentFieldSet<E>(int filterFlags, ref E errorCode) where E : struct => Native.New<ICommentFieldSet>(new FieldSetModel(M.Fields));
     }
 
@@ -312,11 +312,11 @@ namespace MDF4Lib
         public string GetName<E>(ref E errorCode) where E : struct => M.Name;
         public string GetPath<E>(ref E errorCode) where E : struct => M.Path;
         public IComment* GetComment<E>(ref E errorCode) where E : struct => Native.New<IComment>(M.Comment);
-        public int GetSourceType() => (int)(M.Type);
-        public int GetBusType() => (int)(M.BusType);
+        public int GetSourceType() => M.Type;
+        public int GetBusType() => M.BusType;
         public uint GetBusChannelNumber<E>(ref E errorCode) where E : struct => M.BusChannel;
         public bool IsSimulated() => M.Simulated;
-        public int SetComment(IComment* comment) => (int)(Native.Ok(M.Comment = Native.Get<CommentModel>(comment)));
+        public int SetComment(IComment* comment) => Native.Ok(M.Comment = Native.Get<CommentModel>(comment));
     }
 
     /// <summary>
@@ -328,12 +328,12 @@ namespace MDF4Lib
 
         internal ArrayModel M => (ArrayModel)Native.Target(Handle);
 
-        public int GetType<E>(ref E errorCode) where E : struct => (int)(M.Type);
+        public int GetType<E>(ref E errorCode) where E : struct => M.Type;
         public ushort GetDimCount<E>(ref E errorCode) where E : struct => (ushort)M.DimSizes.Length;
         public ulong GetDimSize<E>(ushort dimension, ref E errorCode) where E : struct => Native.At(M.DimSizes, dimension, ref errorCode);
         public IChannel* GetAxisChannel<E>(ushort dimension, ref E errorCode) where E : struct => Native.New<IChannel>(Native.At(M.Axes, dimension, ref errorCode));
         public IConversion* GetAxisConversion<E>(ushort dimension, ref E errorCode) where E : struct => Native.New<IConversion>(Native.At(M.AxisConversions, dimension, ref errorCode));
-        public int GetFixAxisRawValues(ushort dimension, ref double[] axisValues, ulong arrayElements) => (int)(M.FixAxisValues(dimension, ref axisValues, arrayElements));
+        public int GetFixAxisRawValues(ushort dimension, ref double[] axisValues, ulong arrayElements) => M.FixAxisValues(dimension, ref axisValues, arrayElements);
         public IChannel* GetDynamicSizeChannel<E>(ushort dimension, ref E errorCode) where E : struct => Native.New<IChannel>(Native.At(M.DynamicSizes, dimension, ref errorCode));
         public IChannel* GetInputQuantityChannel<E>(ushort dimension, ref E errorCode) where E : struct => Native.New<IChannel>(Native.At(M.InputQuantities, dimension, ref errorCode));
         public IChannel* GetOutputQuantityChannel<E>(ref E errorCode) where E : struct => Native.New<IChannel>(M.OutputQuantity);
@@ -397,12 +397,12 @@ namespace MDF4Lib
 
         public ulong GetTimeStampNs<E>(bool localTime, ref E errorCode) where E : struct => M.Ns(localTime);
         public string GetTimeString<E>(bool localTime, bool addDate, bool addTimeZone, byte precisionForNs, ref E errorCode) where E : struct => M.Text(localTime, addDate, addTimeZone, precisionForNs);
-        public int GetTimeParts(bool localTime, ref uint year, ref uint month, ref uint day, ref uint hour, ref uint minute, ref uint second, ref uint ns) => (int)(M.Parts(localTime, ref year, ref month, ref day, ref hour, ref minute, ref second, ref ns));
+        public int GetTimeParts(bool localTime, ref uint year, ref uint month, ref uint day, ref uint hour, ref uint minute, ref uint second, ref uint ns) => M.Parts(localTime, ref year, ref month, ref day, ref hour, ref minute, ref second, ref ns);
         public int GetTimeZoneOffset<E>(ref E errorCode) where E : struct => M.TimeZoneOffsetMinutes;
         public int GetDaylightSavingTimeOffset<E>(ref E errorCode) where E : struct => M.DstOffsetMinutes;
         public bool IsLocalTime() => (M.Flags & 1) != 0;
         public bool AreOffsetsValid() => (M.Flags & 2) != 0;
-        public int GetFlags() => (int)(M.Flags);
+        public int GetFlags() => M.Flags;
     }
 
     /// <summary>
@@ -449,15 +449,15 @@ namespace MDF4Lib
         public ulong GetChannelGroupCount<E>(ref E errorCode) where E : struct => (ulong)M.Groups.Count;
         public IChannelGroup* GetChannelGroup<E>(ulong index, ref E errorCode) where E : struct => Native.New<IChannelGroup>(Native.At(M.Groups, index, ref errorCode));
         public int AttachToCurrentThread() => 0;
-        public int SeekFirst() => (int)(M.SeekFirst());
-        public int Inc(ulong steps) => (int)(M.Inc(steps));
-        public int IncTimeNs(ulong timeIntervalNs) => (int)(M.IncTime((long)timeIntervalNs));
-        public int IncTimeSec(double timeIntervalSec) => (int)(M.IncTime((long)Math.Round(timeIntervalSec * 1e9)));
+        public int SeekFirst() => M.SeekFirst();
+        public int Inc(ulong steps) => M.Inc(steps);
+        public int IncTimeNs(ulong timeIntervalNs) => M.IncTime((long)timeIntervalNs);
+        public int IncTimeSec(double timeIntervalSec) => M.IncTime((long)Math.Round(timeIntervalSec * 1e9));
         public long GetPos<E>(ref E errorCode, int groupIndex) where E : struct => M.Pos(groupIndex, ref errorCode);
         public ulong GetRecordCount<E>(ref E errorCode, int groupIndex) where E : struct => M.RecordCount(groupIndex, ref errorCode);
         public long GetTimeNs<E>(ref E errorCode, int groupIndex) where E : struct => M.TimeNs(groupIndex, false, ref errorCode);
         public long GetNextTimeNs<E>(ref E errorCode, int groupIndex) where E : struct => M.TimeNs(groupIndex, true, ref errorCode);
-        public int ReadValue(IChannel* channel, ref object value, ref bool isValid, uint readSize, int kind, int accessMode) => (int)(M.ReadValue(Native.Get<ChannelModel>(channel), ref value, ref isValid, readSize, kind, accessMode));
+        public int ReadValue(IChannel* channel, ref object value, ref bool isValid, uint readSize, int kind, int accessMode) => M.ReadValue(Native.Get<ChannelModel>(channel), ref value, ref isValid, readSize, kind, accessMode);
         public bool GetInvalBitState<E>(IChannel* channel, ref E errorCode, int accessMode) where E : struct => M.IsInvalid(Native.Get<ChannelModel>(channel), accessMode, ref errorCode);
     }
 
@@ -473,12 +473,12 @@ namespace MDF4Lib
         public string GetFileName<E>(ref E errorCode) where E : struct => M.FileName;
         public IComment* GetComment<E>(ref E errorCode) where E : struct => Native.New<IComment>(M.Comment);
         public string GetMimeType<E>(ref E errorCode) where E : struct => M.MimeType;
-        public int GetType<E>(ref E errorCode) where E : struct => (int)(M.Type);
-        public int ReadCheckSumMD5(ref byte[] checksum) => (int)(M.StoredMd5(ref checksum));
+        public int GetType<E>(ref E errorCode) where E : struct => M.Type;
+        public int ReadCheckSumMD5(ref byte[] checksum) => M.StoredMd5(ref checksum);
         public ICreatorInfo* GetCreatorInfo<E>(ref E errorCode) where E : struct => Native.New<ICreatorInfo>(M.Creator);
         public ulong GetEmbeddedSize<E>(ref E errorCode) where E : struct => (ulong)(M.Embedded?.Length ?? 0);
-        public int ReadData(ref byte[] buffer, uint numberOfBytesToRead, ref uint numberOfBytesRead, ulong offset) => (int)(M.Read(ref buffer, numberOfBytesToRead, ref numberOfBytesRead, offset));
-        public int CalculateCheckSumMD5(ref byte[] checksum, object progressCallback) => (int)(M.CalculateMd5(ref checksum, progressCallback));
+        public int ReadData(ref byte[] buffer, uint numberOfBytesToRead, ref uint numberOfBytesRead, ulong offset) => M.Read(ref buffer, numberOfBytesToRead, ref numberOfBytesRead, offset);
+        public int CalculateCheckSumMD5(ref byte[] checksum, object progressCallback) => M.CalculateMd5(ref checksum, progressCallback);
         public string GetFilePath<E>(ref E errorCode) where E : struct => M.FilePath;
     }
 
@@ -525,7 +525,7 @@ namespace MDF4Lib
         public byte GetPrecision<E>(ref E errorCode) where E : struct => M.Precision;
         public IFile* GetFile<E>(ref E errorCode) where E : struct => Native.New<IFile>(M.File);
         public bool IsPartialConversion<E>(ref E errorCode) where E : struct => M.IsPartial;
-        public int GetStatusStringTableType<E>(ref E errorCode) where E : struct => (int)(M.StatusTableType);
+        public int GetStatusStringTableType<E>(ref E errorCode) where E : struct => M.StatusTableType;
         public uint GetParameterCount<E>(ref E errorCode) where E : struct => (uint)(M.Parameters?.Length ?? 0);
         public double[] GetParameterValues<E>(ref E errorCode) where E : struct => M.Parameters;
         public double GetParameterValue<E>(uint index, ref E errorCode) where E : struct => Native.At(M.Parameters ?? new double[0], index, ref errorCode);

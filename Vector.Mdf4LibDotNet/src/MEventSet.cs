@@ -19,7 +19,7 @@ namespace Vector.Mdf4LibDotNet
 		/// </summary>
 		public unsafe IntPtr GetPtr()
 		{
-			return new IntPtr((void*)m_pInterface);
+			return new IntPtr(m_pInterface);
 		}
 
 		/// <summary>

@@ -19,7 +19,7 @@ namespace Vector.Mdf4LibDotNet
 		/// </summary>
 		public unsafe IntPtr GetPtr()
 		{
-			return new IntPtr((void*)m_pSourceInfo);
+			return new IntPtr(m_pSourceInfo);
 		}
 
 		/// <summary>

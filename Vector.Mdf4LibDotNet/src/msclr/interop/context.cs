@@ -56,7 +56,7 @@ namespace msclr.interop
 
         private unsafe void FreeBuffer()
         {
-            NativeMethods.DeleteArray((void*)_ptr);
+            NativeMethods.DeleteArray(_ptr);
         }
 
         protected virtual void Dispose(bool disposing)

@@ -21,10 +21,7 @@ namespace Vector.Mdf4LibDotNet
         /// </summary>
         unsafe public IntPtr GetPtr()
         {
-            IntPtr ptr;
-            ptr = new IntPtr(m_pChannel);
-
-            return ptr;
+            return new IntPtr(m_pChannel);
         }
         #endregion
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace Vector.Mdf4LibDotNet
 {
@@ -230,7 +231,7 @@ namespace Vector.Mdf4LibDotNet
             {
                 return ErrorCode.eIndexOutOfRange;
             }
-            array = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Take(System.Linq.Enumerable.Skip(entries, (int)startIndex), (int)arrayElements), convert));
+            array = entries.Skip((int)startIndex).Take((int)arrayElements).Select(convert).ToArray();
             return ErrorCode.eSuccess;
         }
 

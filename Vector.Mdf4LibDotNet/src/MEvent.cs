@@ -16,10 +16,7 @@ namespace Vector.Mdf4LibDotNet
         #region GetPtr
         unsafe public IntPtr GetPtr()
         {
-            IntPtr ptr;
-            ptr = new IntPtr(m_pInterface);
-
-            return ptr;
+            return new IntPtr(m_pInterface);
         }
         #endregion
 
