@@ -227,7 +227,7 @@ namespace NationalInstruments.Tdms
             bool scaled = options != null && options.WriteScaledData && waveform.ScaleMode.IsLinear;
             foreach (T sample in waveform.Samples)
             {
-                Add(scaled ? (object)waveform.ScaleMode.Scale(Convert.ToDouble(sample)) : sample);
+                Add(scaled ? waveform.ScaleMode.Scale(Convert.ToDouble(sample)) : sample);
             }
         }
 
