@@ -10,7 +10,7 @@ if [ -n "$missing" ]; then
     $SUDO apt-get update -q && DEBIAN_FRONTEND=noninteractive $SUDO apt-get install -y -q $missing || exit 1
 fi
 # MariaDB for the LTT module's database model: started when it is not running, with the login
-# of the shipped main configuration (LttConfig/Config/MainConfig.xml).
+# of the shipped main configuration (RENDANOR.LTT.Config/Config/MainConfig.xml).
 if ! mariadb -e "SELECT 1" >/dev/null 2>&1; then
     $SUDO service mariadb start >/dev/null || exit 1
 fi

@@ -73,7 +73,7 @@ namespace RENDANOR.LTT.ViewModels.Dialogs.TestStationScanner
         #endregion
 
         #region CTor
-        public TestStationScanViewModel(Main.TestStationCollection testStations, List<ItemListBase<string>> cableItems, List<ItemListBase<DUT>> dutItems)
+        public TestStationScanViewModel(TestStationCollection testStations, List<ItemListBase<string>> cableItems, List<ItemListBase<DUT>> dutItems)
         {
             InitScanner();
 

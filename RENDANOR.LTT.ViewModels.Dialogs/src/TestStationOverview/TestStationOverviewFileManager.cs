@@ -6,6 +6,7 @@ using RENDANOR.LTT.ViewModels.Advanced;
 using RENDANOR.LTT.ViewModels.TestStation;
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Dynamic;
 using System.IO;
 using System.Linq;
@@ -147,7 +148,7 @@ namespace RENDANOR.LTT.ViewModels.Dialogs.TestStationOverview
 
             // Assumes the row holds exactly the two text keys plus keys "TestStation_0" to
             // "TestStation_{n-1}". A missing key or a value of another type makes the cast fail.
-            for (int i = 0, n = Enumerable.Count(errorRow) - 2; i < n; i++)
+            for (int i = 0, n = errorRow.Count() - 2; i < n; i++)
             {
                 DutErrorViewModel dutError = (DutErrorViewModel)errorRow.GetExpandoValue("TestStation_" + i.ToString());
 
@@ -340,7 +341,7 @@ namespace RENDANOR.LTT.ViewModels.Dialogs.TestStationOverview
             }
         }
 
-        private Dictionary<int, DutErrorViewModel> GetDutErrorDataLookUp(System.Collections.ObjectModel.ObservableCollection<DutErrorViewModel> errors)
+        private Dictionary<int, DutErrorViewModel> GetDutErrorDataLookUp(ObservableCollection<DutErrorViewModel> errors)
         {
             Dictionary<int, DutErrorViewModel> dict = new Dictionary<int, DutErrorViewModel>();
 
@@ -377,9 +378,9 @@ namespace RENDANOR.LTT.ViewModels.Dialogs.TestStationOverview
             return error;
         }
 
-        private System.Collections.ObjectModel.ObservableCollection<DutErrorViewModel> GetErrorsForStation(TestStationOverviewCsvData csvResult, int station)
+        private ObservableCollection<DutErrorViewModel> GetErrorsForStation(TestStationOverviewCsvData csvResult, int station)
         {
-            var errors = new System.Collections.ObjectModel.ObservableCollection<DutErrorViewModel>();
+            var errors = new ObservableCollection<DutErrorViewModel>();
 
             // Rows 0 to 10 are the header block (project name, nine station rows and the
             // error-title row), so error rows start at index 11.
