@@ -153,7 +153,7 @@ namespace RENDANOR.LTT.TS.Tests
             MeasurementRecordSetFactory first = factory(Evaluated("Temperature", 20), false);
             tracker.CheckForTrackerReset(first);
             Assert.True(tracker.CanResultDataBePersisted(first));
-            tracker.SetResultAlreadyPersistenInCurrentIntervall(first);
+            tracker.SetResultAlreadyPersistedInCurrentInterval(first);
             Assert.False(tracker.CanResultDataBePersisted(first));
             Assert.True(tracker.CanResultDataBePersisted(factory(voltage, false)));
             System.Threading.Thread.Sleep(400);

@@ -34,7 +34,7 @@ namespace RENDANOR.LTT.TS
             }
             else if (StepTypeName == LttTsConstants.PROP_STYPE_PASSFAIL)
             {
-                PassFail = p.Exists("Result.PassFail", 0) ? p.GetValBoolean("Result.PassFail", 0) : (bool?)null;
+                PassFail = p.Exists("Result.PassFail", 0) ? p.GetValBoolean("Result.PassFail", 0) : null;
             }
             else if (StepTypeName == LttTsConstants.PROP_STYPE_STRING)
             {
@@ -65,7 +65,7 @@ namespace RENDANOR.LTT.TS
             ProcessAll = c.Exists(LttTsConstants.PROP_STATION_PROC_ALL, 0) && c.GetValBoolean(LttTsConstants.PROP_STATION_PROC_ALL, 0);
         }
 
-        private static double? Number(PropertyObject p, string path) => p.Exists(path, 0) && p.GetValVariant(path, 0) is double value ? value : (double?)null;
+        private static double? Number(PropertyObject p, string path) => p.Exists(path, 0) && p.GetValVariant(path, 0) is double value ? value : null;
 
         private static string Text(PropertyObject p, string path) => p.Exists(path, 0) ? p.GetValVariant(path, 0) as string : null;
 

@@ -81,7 +81,7 @@ namespace RENDANOR.LTT.TS
                 Time = time,
                 MeasurementID = (uint)(measurement?.ID ?? 0),
                 MeasurementName = Signal,
-                Value = result.NumericResult ?? (result.PassFail.HasValue ? (result.PassFail.Value ? 1 : 0) : (double?)null),
+                Value = result.NumericResult ?? (result.PassFail.HasValue ? (result.PassFail.Value ? 1 : 0) : null),
                 Text = result.StringResult,
                 Status = result.Status
             };

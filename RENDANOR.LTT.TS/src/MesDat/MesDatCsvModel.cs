@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -56,7 +57,7 @@ namespace RENDANOR.LTT.MesDat
             File.AppendAllText(path, text.ToString());
         }
 
-        private string Line(System.Collections.Generic.IEnumerable<object> values)
+        private string Line(IEnumerable<object> values)
         {
             return string.Join(FieldSeparator, values.Select(Format));
         }

@@ -32,6 +32,6 @@ namespace RENDANOR.LTT.TS
 
         public bool CanResultDataBePersisted(MeasurementRecordSetFactory factory) => !persisted.Contains(Key(factory));
 
-        public void SetResultAlreadyPersistenInCurrentIntervall(MeasurementRecordSetFactory factory) => persisted.Add(Key(factory));
+        public void SetResultAlreadyPersistedInCurrentInterval(MeasurementRecordSetFactory factory) => persisted.Add(Key(factory));
     }
 }

@@ -255,8 +255,8 @@ namespace RENDANOR.LTT.TS
 		public static bool IsValidResult(Step step)
 		{
 			return (step.StepType.Name.Contains("Test") ||
-				step.StepType.Name.StartsWith("MesSyI_CAN_Communication") ||
-				step.StepType.Name.StartsWith("MesSyII_DUT_Communication"));
+				step.StepType.Name.StartsWith(LttTsConstants.PROP_STYPE_MESSY1_COMM) ||
+				step.StepType.Name.StartsWith(LttTsConstants.PROP_STYPE_MESSY2_COMM));
 		}
 
 		/// <summary>
@@ -291,13 +291,13 @@ namespace RENDANOR.LTT.TS
 						// The value must be a boxed double, or the unbox throws and the method
 						// falls back to ToString. Negative or fractional values go through uint
 						// first, so 255.0 becomes "0xFF".
-						result = "0x" + Convert.ToString((long)(uint)(double)value, 16).ToUpper();
+						result = "0x" + Convert.ToString((uint)(double)value, 16).ToUpper();
 						break;
 					case "%b":
 					case "%B":
 					case "%#b":
 					case "%#B":
-						result = "0b" + Convert.ToString((long)(uint)(double)value, 2);
+						result = "0b" + Convert.ToString((uint)(double)value, 2);
 						break;
 					default:
 						if (formatString.EndsWith("f"))
@@ -365,7 +365,7 @@ namespace RENDANOR.LTT.TS
 				int testSocketIndex = (int)context.AsPropertyObject().GetValNumber("Runstate.TestSockets.MyIndex", 0);
                 // Custom UI message 20 above the user base. The operator display has to handle
                 // this code and expect a TestResult payload.
-                context.Thread.PostUIMessageEx(UIMessageCodes.UIMsg_UserMessageBase + 20, (double)testSocketIndex, "TestResult", result, false);
+                context.Thread.PostUIMessageEx(UIMessageCodes.UIMsg_UserMessageBase + 20, testSocketIndex, "TestResult", result, false);
 			}
 		}
 
@@ -387,7 +387,7 @@ namespace RENDANOR.LTT.TS
 				if (record != null && _recordTracker.CanResultDataBePersisted(recordFactory))
 				{
 					PersistRecord(record);
-					_recordTracker.SetResultAlreadyPersistenInCurrentIntervall(recordFactory);
+					_recordTracker.SetResultAlreadyPersistedInCurrentInterval(recordFactory);
 				}
 			}
 		}

@@ -14,10 +14,6 @@ namespace RENDANOR.LTT.TS
         /// </summary>
         public const string PROP_STYPE_LTT = "DynamicLttLimitTest";
         public const string PROP_STYPE_LTTNoLog = "DynamicLttLimitTestNoLog";
-        /// <summary>
-        /// The MesSy step type names are also hard-coded as literals in
-        /// ResultProcessor.IsValidResult, so a rename here must be repeated there.
-        /// </summary>
         public const string PROP_STYPE_MESSY1_COMM = "MesSyI_CAN_Communication";
         public const string PROP_STYPE_MESSY2_COMM = "MesSyII_DUT_Communication";
         
