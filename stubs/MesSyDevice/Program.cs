@@ -33,7 +33,7 @@ namespace MesSyDevice
                 items.AddRange(File.ReadAllLines(items[file + 1]).Where(line => line.Trim().Length > 0 && !line.StartsWith("#")));
                 items.RemoveRange(file, 2);
             }
-            Device device = args[0] == "analog" ? (Device)new AnalogDevice() : new CanLinDevice();
+            Device device = args[0] == "analog" ? new AnalogDevice() : new CanLinDevice();
             foreach (string item in items)
             {
                 device.Configure(item.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));

@@ -56,7 +56,7 @@ namespace MesSyStreaming.TestStandInterface
 
             if (subscriber.SubscriptionDetails is MesSyCanLinSubscriptionDetails canLinSubCom) { return canLinSubCom.SubscribedDevices[0].IpAddress + "_CanLin"; }
             else if (subscriber.SubscriptionDetails is AnalogChannelSubscription anaSub) { return anaSub.subscribedSources[0].IpAddress + "_ANALOG"; }
-            else if (subscriber.SubscriptionDetails is SubscriptionAggregat subAgg && subAgg.subscriptions[0] is MesSyCanLinSubscriptionDetails susDec) { return susDec.SubscribedDevices[0].IpAddress + "_CanLin"; }
+            else if (subscriber.SubscriptionDetails is SubscriptionAggregat subAgg && subAgg.subscriptions[0] is MesSyCanLinSubscriptionDetails canLinSubDetails) { return canLinSubDetails.SubscribedDevices[0].IpAddress + "_CanLin"; }
             else if (subscriber.SubscriptionDetails is SubscriptionAggregat subAgg2 && subAgg2.subscriptions[0] is AnalogChannelSubscription analogSubDetails) { return analogSubDetails.subscribedSources[0].IpAddress + "_ANALOG"; }
             else { throw new Exception("Unknown subscription."); }
         }

@@ -246,13 +246,12 @@ namespace MesSyStreaming.TestStandInterface
             List<SubscribedDevice> deviceList = new List<SubscribedDevice>();
             List<SubscribedSource> sourceList;
             SubscribedSource source;
-            bool whileBool = true;
             int counter = 0;
 
 
             string lastIpAddress = IpAddresses[counter];
 
-            while (whileBool)
+            while (true)
             {
                 sourceList = new List<SubscribedSource>();
 
@@ -265,7 +264,7 @@ namespace MesSyStreaming.TestStandInterface
 
                     counter += 1;
 
-                    if (counter >= IpAddresses.Count())
+                    if (counter >= IpAddresses.Length)
                     {
                         break;
                     }
@@ -275,7 +274,7 @@ namespace MesSyStreaming.TestStandInterface
                 // The port is taken from the group's last entry, so differing ports within one IP
                 // keep only the last.
                 deviceList.Add(new SubscribedDevice(IpAddresses[counter - 1], Ports[counter - 1], sourceList));
-                if (counter >= IpAddresses.Count())
+                if (counter >= IpAddresses.Length)
                 {
                     break;
                 }
@@ -292,10 +291,10 @@ namespace MesSyStreaming.TestStandInterface
         /// Registers the station panel under a fixed identifier, so a second connect replaces the
         /// first one's subscription.
         /// </summary>
-        private void StationPanelClientConnected(object a, EventArgs e)
+        private void StationPanelClientConnected(object sender, EventArgs e)
         {
             string StreamIdentifier = "StationPanelStream";
-            EventMemory eventMemory = a as EventMemory;
+            EventMemory eventMemory = sender as EventMemory;
 
             MesSyCanLinSubscriptionDetails subscriptionDetails = eventMemory.SubscriptionDetails as MesSyCanLinSubscriptionDetails;
 
@@ -309,7 +308,7 @@ namespace MesSyStreaming.TestStandInterface
         /// <summary>
         /// Removing the stream disconnects all publishers only when no other subscriber is left.
         /// </summary>
-        private void StationPanelClientDisconnected(object a, EventArgs e)
+        private void StationPanelClientDisconnected(object sender, EventArgs e)
         {
             manager.RemovePublisherAndSubscriber("StationPanelStream");
         }
@@ -334,7 +333,7 @@ namespace MesSyStreaming.TestStandInterface
         private void CheckArraysHaveSameSize(string[] IpAddress, int[] microcontrollerIndex, int[] controllerSourceToStream)
         {
             // Equal lengths are required because entries at the same index describe one source.
-            if (IpAddress.Count() != microcontrollerIndex.Count() || IpAddress.Count() != controllerSourceToStream.Count())
+            if (IpAddress.Length != microcontrollerIndex.Length || IpAddress.Length != controllerSourceToStream.Length)
             {
                 throw new Exception("Input arrays must have the same size.");
             }

@@ -64,7 +64,7 @@ namespace MesSyStreaming.TestStandInterface
                 if (filteredCanMessages.Count() <= 0 && filteredLinMessages.Count() <= 0)
                 { return null; }
 
-                #region ConvertCanToTdsm
+                #region ConvertCanToTdms
                 foreach (var canMessage in filteredCanMessages)
                 {
                     // The first CAN message ever converted sets the time zero. Later timestamps
@@ -73,16 +73,16 @@ namespace MesSyStreaming.TestStandInterface
                     InitializeTimestampCorrection(canMessage.TimeStamp);
 
                     FrameDestination frameDestination = mapping.GetFrameDestination(canMessage.Id);
-                    List<KeyValuePair<string, double>> singnalValues = new List<KeyValuePair<string, double>>();
+                    List<KeyValuePair<string, double>> signalValues = new List<KeyValuePair<string, double>>();
                     foreach (var signalDestination in frameDestination.signalDestinations)
                     {
-                        var singnalValue = xnetFile.GetSignalValue(canMessage.Id, signalDestination.SignalName, canMessage.Payload);
-                        singnalValues.Add(new KeyValuePair<string, double>(signalDestination.TdmsChannel, singnalValue));
+                        var signalValue = xnetFile.GetSignalValue(canMessage.Id, signalDestination.SignalName, canMessage.Payload);
+                        signalValues.Add(new KeyValuePair<string, double>(signalDestination.TdmsChannel, signalValue));
                     }
                     var TimestampCorrection = GetTimestampCorrection(canMessage.TimeStamp);
                     // Each message gets its own points.
                     List<TimedChannelPoint> channelPoints = new List<TimedChannelPoint>();
-                    channelPoints.Add(new TimedChannelPoint(fileCreationTime + TimestampCorrection, singnalValues));
+                    channelPoints.Add(new TimedChannelPoint(fileCreationTime + TimestampCorrection, signalValues));
 
                     messages.Add(new TimedChannelMessage(frameDestination.ChannelGroupName, TimingChannelName, channelPoints));
                 }
@@ -95,17 +95,17 @@ namespace MesSyStreaming.TestStandInterface
 
                     var id = linMessage.Data[2];
                     FrameDestination frameDestination = mapping.GetFrameDestination(linMessage.Data[2]);
-                    List<KeyValuePair<string, double>> singnalValues = new List<KeyValuePair<string, double>>();
+                    List<KeyValuePair<string, double>> signalValues = new List<KeyValuePair<string, double>>();
                     // The signals are read from the frame's data bytes that follow the frame id.
                     byte[] payload = linMessage.Data.Skip(3).ToArray();
                     foreach (var signalDestination in frameDestination.signalDestinations)
                     {
-                        var singnalValue = xnetFile.GetSignalValue(id, signalDestination.SignalName, payload);
-                        singnalValues.Add(new KeyValuePair<string, double>(signalDestination.TdmsChannel, singnalValue));
+                        var signalValue = xnetFile.GetSignalValue(id, signalDestination.SignalName, payload);
+                        signalValues.Add(new KeyValuePair<string, double>(signalDestination.TdmsChannel, signalValue));
                     }
                     var TimestampCorrection = GetTimestampCorrection(linMessage.TimeStamp);
                     List<TimedChannelPoint> channelPoints = new List<TimedChannelPoint>();
-                    channelPoints.Add(new TimedChannelPoint(fileCreationTime + TimestampCorrection, singnalValues));
+                    channelPoints.Add(new TimedChannelPoint(fileCreationTime + TimestampCorrection, signalValues));
 
                     messages.Add(new TimedChannelMessage(frameDestination.ChannelGroupName, TimingChannelName, channelPoints));
                 }

@@ -57,20 +57,19 @@ namespace MesSyStationPanel
 
             var subscribedDevices = new List<SubscribedDevice>();
 
-            var run = true;
-            var currencyInSteppingThroughArray = 0;
+            var index = 0;
             // An empty IpAddresses array throws here, because index 0 is read before any check.
-            var ipAddress = IpAddresses[currencyInSteppingThroughArray];
-            while (run)
+            var ipAddress = IpAddresses[index];
+            while (true)
             {
                 var subscribedSources = new List<SubscribedSource>();
-                while (IpAddresses[currencyInSteppingThroughArray] == ipAddress)
+                while (IpAddresses[index] == ipAddress)
                 {
-                    var subscribedSource = new SubscribedSource(MicrocontrollerIndexes[currencyInSteppingThroughArray], ControllerSourcesToStream[currencyInSteppingThroughArray], NameOfStreamingSource[currencyInSteppingThroughArray]);
+                    var subscribedSource = new SubscribedSource(MicrocontrollerIndexes[index], ControllerSourcesToStream[index], NameOfStreamingSource[index]);
                     subscribedSources.Add(subscribedSource);
-                    currencyInSteppingThroughArray++;
+                    index++;
                     //this is important if only one IPAddress is given, else it wouldn't stop
-                    if (currencyInSteppingThroughArray >= IpAddresses.Count())
+                    if (index >= IpAddresses.Length)
                     {
                         break;
                     }
@@ -78,12 +77,12 @@ namespace MesSyStationPanel
 
                 // The index has already moved past the group, so index minus one is the group's
                 // last entry.
-                subscribedDevices.Add(new SubscribedDevice(IpAddresses[currencyInSteppingThroughArray - 1], Ports[currencyInSteppingThroughArray - 1], subscribedSources));
-                if (currencyInSteppingThroughArray >= IpAddresses.Count())
+                subscribedDevices.Add(new SubscribedDevice(IpAddresses[index - 1], Ports[index - 1], subscribedSources));
+                if (index >= IpAddresses.Length)
                 {
                     break;
                 }
-                ipAddress = IpAddresses[currencyInSteppingThroughArray];
+                ipAddress = IpAddresses[index];
             }
 
             return new MesSyCanLinSubscriptionDetails(subscribedDevices);

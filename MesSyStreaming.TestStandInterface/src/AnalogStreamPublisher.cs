@@ -278,7 +278,7 @@ namespace MesSyStreaming.TestStandInterface
             bool Invalid = true;
             NumberOfCycles = 0;
             var channelStartIdentifiers = GetChannelDataFromTcpMessage(TcpMessageAsShort, 128, numberOfDataSets);
-            for (int i = 0; i < channelStartIdentifiers.Count(); i++)
+            for (int i = 0; i < channelStartIdentifiers.Length; i++)
             {
                 Invalid = channelStartIdentifiers[i] != short.MaxValue;
                 NumberOfCycles = i;
@@ -290,12 +290,12 @@ namespace MesSyStreaming.TestStandInterface
         private short[] ByteArrayToShort(byte[] ByteArray)
         {
             //Copy ByteArray into short array.
-            int NumberOfShortValues = ByteArray.Count() / 2;
+            int NumberOfShortValues = ByteArray.Length / 2;
             short[] ShortArray = new short[NumberOfShortValues];
             for (int i = 0; i < NumberOfShortValues; i++)
             {
-                int doubleValue1 = 2 * i;
-                ShortArray[i] = (short)(ByteArray[doubleValue1 + 1] | (ByteArray[doubleValue1] << 8));
+                int byteIndex = 2 * i;
+                ShortArray[i] = (short)(ByteArray[byteIndex + 1] | (ByteArray[byteIndex] << 8));
             }
             return ShortArray;
         }

@@ -22,20 +22,20 @@ namespace MesSyStreaming.TestStandInterface
 
 
 
-        public void AddSubscriber(SubscriberComposite aggregat)
+        public void AddSubscriber(SubscriberComposite composite)
         {
             // Adding a subscriber with an identifier that already exists replaces the old one,
             // which is unsubscribed first.
             try
             {
 
-                RemoveSubscriberIfExisting(aggregat.identifier);
+                RemoveSubscriberIfExisting(composite.identifier);
 
-                bool success = subscriberDict.AddEntry(aggregat.identifier, aggregat.subscriber);
+                bool success = subscriberDict.AddEntry(composite.identifier, composite.subscriber);
 
                 // Subscribes to the aggregator only after the dictionary entry is stored, so
                 // removal can always find it.
-                if (success) { aggregat.subscriber.Subscribe<EventAggregatorMessage>(aggregat.subscription); }
+                if (success) { composite.subscriber.Subscribe<EventAggregatorMessage>(composite.subscription); }
 
                 if (!success) { throw new Exception("Could not add subscriber."); }
 
@@ -104,9 +104,9 @@ namespace MesSyStreaming.TestStandInterface
             try
             {
 
-                bool streamExiste = subscriberDict.EntryExists(StreamIdentifyer);
+                bool streamExists = subscriberDict.EntryExists(StreamIdentifyer);
 
-                if (streamExiste)
+                if (streamExists)
                 {
                     if (publisherDict.IsEmpty())
                     {
@@ -120,9 +120,9 @@ namespace MesSyStreaming.TestStandInterface
                     Logger.Info("Removed Subscriber.");
                     // Publishers are shared, so they are only cleared once the last subscriber is
                     // gone.
-                    RemovePubisher();
+                    RemovePublisher();
                 }
-                return streamExiste;
+                return streamExists;
             }
             catch (Exception e)
             {
@@ -136,7 +136,7 @@ namespace MesSyStreaming.TestStandInterface
 
 
 
-        private void RemovePubisher()
+        private void RemovePublisher()
         {
             lock (publisherLock)
             {

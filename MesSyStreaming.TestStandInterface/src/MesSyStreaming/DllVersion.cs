@@ -21,8 +21,7 @@ namespace MesSyStreaming
         public static string GetName()
         {
             // The namespace name is returned as the library name.
-            var version = typeof(DllVersion).Namespace;
-            return version;
+            return typeof(DllVersion).Namespace;
         }
 
         public static string GetNameAndVersion()

@@ -9,9 +9,9 @@ namespace MesSyStreaming.TestStandInterface
     /// </summary>
     public class TdmsChannelList
     {
-        private List<RENDANOR.EventMessaging.GenericSubscriber.TdmsChannel> tdmsChannels = new List<RENDANOR.EventMessaging.GenericSubscriber.TdmsChannel>();
+        private List<TdmsChannel> tdmsChannels = new List<TdmsChannel>();
 
-        public void AddTdmsChannel(RENDANOR.EventMessaging.GenericSubscriber.TdmsChannel tdmsChannel)
+        public void AddTdmsChannel(TdmsChannel tdmsChannel)
         {
             tdmsChannels.Add(tdmsChannel);
         }
@@ -22,15 +22,15 @@ namespace MesSyStreaming.TestStandInterface
         /// </summary>
         public void AddTdmsChannel(string Name, string Description, string UnitString, int TdmsChannelDataType)
         {
-            tdmsChannels.Add(new RENDANOR.EventMessaging.GenericSubscriber.TdmsChannel(Name, Description, UnitString, TdmsChannelDataType));
+            tdmsChannels.Add(new TdmsChannel(Name, Description, UnitString, TdmsChannelDataType));
         }
 
         public void AddTdmsChannel(string Name, string Description, string UnitString, TdmsSupportedDataTypes TdmsChannelDataType)
         {
-            tdmsChannels.Add(new RENDANOR.EventMessaging.GenericSubscriber.TdmsChannel(Name, Description, UnitString, TdmsChannelDataType));
+            tdmsChannels.Add(new TdmsChannel(Name, Description, UnitString, TdmsChannelDataType));
         }
 
-        public List<RENDANOR.EventMessaging.GenericSubscriber.TdmsChannel> GetTdmsChannels()
+        public List<TdmsChannel> GetTdmsChannels()
         {
             return tdmsChannels;
         }

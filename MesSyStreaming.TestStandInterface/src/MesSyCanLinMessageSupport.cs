@@ -48,17 +48,17 @@ namespace MesSyStreaming.TestStandInterface
             return null;
         }
 
-        public static byte[] MesSyCanLinMessageToAsciiBytes(MesSyCanLinMessage messsage, MesSyCanLinSubscriptionDetails spiSubscriptionDetails)
+        public static byte[] MesSyCanLinMessageToAsciiBytes(MesSyCanLinMessage message, MesSyCanLinSubscriptionDetails spiSubscriptionDetails)
         {
             byte[] messageAsBytes;
 
-            if (Stream.IsCanSource(messsage))
+            if (Stream.IsCanSource(message))
             {
-                messageAsBytes = GetCanMessageBytes(messsage, spiSubscriptionDetails);
+                messageAsBytes = GetCanMessageBytes(message, spiSubscriptionDetails);
             }
-            else if (Stream.IsSerialSource(messsage))
+            else if (Stream.IsSerialSource(message))
             {
-                messageAsBytes = GetLinMessageBytes(messsage, spiSubscriptionDetails);
+                messageAsBytes = GetLinMessageBytes(message, spiSubscriptionDetails);
             }
             else
                 throw new Exception("SourceOnController is invalid.");
@@ -110,7 +110,7 @@ namespace MesSyStreaming.TestStandInterface
             // first.
             Array.Reverse(timeStampAsBytes);
 
-            double timeStamp = (double)BitConverter.ToUInt64(timeStampAsBytes, 0);
+            double timeStamp = BitConverter.ToUInt64(timeStampAsBytes, 0);
             return Convert.ToDouble(timeStamp) / 1000000;
         }
 
@@ -178,7 +178,7 @@ namespace MesSyStreaming.TestStandInterface
             byte[] controlByte = new byte[1];
 
             // 17-byte CAN record: control byte, 4-byte id, 8 data bytes, 4-byte timestamp.
-            int dataGroupLength = canData.Count() + timeStamp.Count() + relativeId.Count() + controlByte.Count();
+            int dataGroupLength = canData.Length + timeStamp.Length + relativeId.Length + controlByte.Length;
 
             int headerLength = 10 + 1; //attach one byte to adjust offset because of missing SerialTimestamp in CanStream.
             int offset = headerLength;
@@ -228,28 +228,28 @@ namespace MesSyStreaming.TestStandInterface
             // DLC is the low nibble; Data keeps only the first DLC bytes, at most 8.
             int dlc = controlByte[0] & 0x0F;
 
-            string culture;
+            string interfaceName;
             var sourceCandidate = GetSubscribedSource(message, spiSubscriptionDetails);
 
             // Interface uses the subscribed source name, or "Ctrl<index>Src<source>" when it has
             // none, left-aligned and padded to 15 characters.
             if (sourceCandidate != null && sourceCandidate.NameOfStreamingSource != null && sourceCandidate.NameOfStreamingSource != "")
             {
-                culture = string.Format("{0,-15}", sourceCandidate.NameOfStreamingSource);
+                interfaceName = string.Format("{0,-15}", sourceCandidate.NameOfStreamingSource);
             }
             else
             {
-                culture = string.Format("{0,-15}", "Ctrl" + ((MesSyCanLinPublicationDetails)message.publicationDetails).MicrocontrollerIndex.ToString() + "Src" + ((MesSyCanLinPublicationDetails)message.publicationDetails).ControllerSourceToStream.ToString());
+                interfaceName = string.Format("{0,-15}", "Ctrl" + ((MesSyCanLinPublicationDetails)message.publicationDetails).MicrocontrollerIndex.ToString() + "Src" + ((MesSyCanLinPublicationDetails)message.publicationDetails).ControllerSourceToStream.ToString());
             }
 
             return new GenericCanMessage(new GenericCanMessageStruct()
             { 
                 DLC = (uint)dlc, 
-                IsRxMessage = (controlByte[0] & (byte)0x40) == (byte)0x40, 
+                IsRxMessage = (controlByte[0] & 0x40) == 0x40, 
                 TimeStamp = rtTimeStamp, 
                 Data = canData.Take(dlc).ToArray(), 
                 CanId = BitConverter.ToUInt32(canId,0), 
-                Interface = (string)culture
+                Interface = interfaceName
             });
             
         }
@@ -259,24 +259,24 @@ namespace MesSyStreaming.TestStandInterface
         /// </summary>
         static GenericLinMessage GetGenericLinMessage(MesSyCanLinMessage message, MesSyCanLinSubscriptionDetails spiSubscriptionDetails, double rtTimeStamp, byte[] serialData, bool isRxMessage)
         {
-            string culture;
+            string interfaceName;
             var sourceCandidate = GetSubscribedSource(message, spiSubscriptionDetails);
 
             if (sourceCandidate != null && sourceCandidate.NameOfStreamingSource != null && sourceCandidate.NameOfStreamingSource != "")
             {
-                culture = string.Format("{0,-15}", sourceCandidate.NameOfStreamingSource);
+                interfaceName = string.Format("{0,-15}", sourceCandidate.NameOfStreamingSource);
             }
             else
             {
-                culture = string.Format("{0,-15}", "Ctrl" + ((MesSyCanLinPublicationDetails)message.publicationDetails).MicrocontrollerIndex.ToString() + "Src" + ((MesSyCanLinPublicationDetails)message.publicationDetails).ControllerSourceToStream.ToString());
+                interfaceName = string.Format("{0,-15}", "Ctrl" + ((MesSyCanLinPublicationDetails)message.publicationDetails).MicrocontrollerIndex.ToString() + "Src" + ((MesSyCanLinPublicationDetails)message.publicationDetails).ControllerSourceToStream.ToString());
             }
 
             return new GenericLinMessage(new GenericLinMessageStruct()
             {
-                Data = serialData.Take(serialData.Count()).ToArray(),
+                Data = serialData,
                 IsRxMessage = isRxMessage,
                 TimeStamp = rtTimeStamp,
-                Interface = (string)culture
+                Interface = interfaceName
             });
         }
 
