@@ -20,9 +20,8 @@ namespace RENDANOR.LTT.TS
         public const string PROP_SG_MESSY_ENABLED = "LTT.MESSY.ENABLED";
 
         /// <summary>
-        /// The TG, SG and FG parts of these names are kept as they stand. Each value is a TestStand
-        /// property lookup string, so it must match the property path in the sequence files
-        /// exactly.
+        /// Each value is a TestStand property lookup string, so it must match the property path in
+        /// the sequence files exactly.
         /// </summary>
         public const string PROP_TG_TCC_VALUE = "LTT.TCCValue";
         public const string PROP_TG_STATION_STATES = "LTT.StationStates";

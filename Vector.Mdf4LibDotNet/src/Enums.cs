@@ -102,7 +102,7 @@ namespace Vector.Mdf4LibDotNet
 	}
 
 	/// <summary>
-	/// (sic) Keep what a comment already holds, or replace it.
+	/// Keep what a comment already holds, or replace it.
 	/// </summary>
 	public enum CommentMergeFlags
 	{
